@@ -55,7 +55,7 @@ namespace Assets.Scripts.Enemies
             {
                 claw.SetActive(false);
                 // Claws start hidden, with zero height.
-                claw.transform.localScale = new Vector3(claw.transform.localScale.x, 0, claw.transform.localScale.y);
+                claw.transform.localScale = new Vector3(claw.transform.localScale.x, 0, claw.transform.localScale.z);
             }
             
             MissileLauncher missileLauncher = GetComponent<MissileLauncher>();

@@ -63,16 +63,16 @@ namespace Sound {
     }
 
     public void PlayTrack(string trackName, bool fadeOut = false,
-                          bool fadeIn = false, Pitch targetPitch = Pitch.Full,
+                          bool fadeIn = false, Pitch pitch = Pitch.Full,
                           float delay = 0) {
       var track = TrackByName(trackName);
       // An unknown name yields null, which equals ActiveTrack when nothing is active. Either way a
       // matching track is not restarted; it is only resumed if stopped.
       if (track == ActiveTrack) {
-        EnsureTrackIsPlaying(targetPitch);
+        EnsureTrackIsPlaying(pitch);
         return;
       }
-      StartCoroutine(CoPlayTrack(track, fadeOut, fadeIn, targetPitch, delay));
+      StartCoroutine(CoPlayTrack(track, fadeOut, fadeIn, pitch, delay));
     }
 
     public void QueueTrack(string track) {

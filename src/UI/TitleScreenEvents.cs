@@ -1,6 +1,6 @@
 using System.Collections;
 using Assets.Scripts.Rendering;
-using Assets.Scripts.Sound;
+using Sound;
 using Assets.Scripts.Utility;
 using UnityEngine;
 

@@ -69,7 +69,7 @@ namespace Assets.Scripts.Game.BonusRound
             ground.SetActive(false);
             ShieldDeco.Instance.gameObject.SetActive(false);
             Radar.Instance.gameObject.SetActive(false);
-            MusicController.Current.PlayTrack("VekWars_Bonus_Level", randomize: false, shuffle: false, pitch: MusicController.Pitch.Full);
+            MusicController.Current.PlayTrack("VekWars_Bonus_Level", pitch: MusicController.Pitch.Full);
 
             Player.Instance.CanFire = true;
 
