@@ -63,11 +63,7 @@ namespace Tests.Support
             return component;
         }
 
-        protected static AudioClip Clip(string name, float seconds = 1f)
-        {
-            AudioClip clip = AudioClip.Create(name, (int)(seconds * 1000), 1, 1000, false);
-            return clip;
-        }
+        protected static AudioClip Clip(string name, float seconds = 1f) => World.Clip(name, seconds);
 
         protected static T Field<T>(object target, string field) => EngineHost.GetField<T>(target, field);
 
