@@ -142,13 +142,15 @@ namespace Assets.Scripts
         {
             if (Input.GetButtonDown("Fire1"))
             {
-                if (OnFire != null)
-                {
-                    OnFire();
-                }
+                // The laser goes first, so a page that a fire closes can't pass the same shot on
+                // to the menu it brings back.
                 if (CanFire || HighlightCast)
                 {
                     FireLaser();
+                }
+                if (OnFire != null)
+                {
+                    OnFire();
                 }
             }
 

@@ -15,7 +15,7 @@ namespace Assets.Scripts.Rendering
         public Color initialColor = Color.white;
 
         private Color lineColor;
-        // Until a colour is set the group shows initialColor.
+        // Until a colour is set LineColor reads initialColor and the lines keep their own colours.
         private bool lineColorSet;
         private LineRenderer[] lines;
 
@@ -43,12 +43,17 @@ namespace Assets.Scripts.Rendering
         }
 
         /// <summary>
-        /// Collects the lines again, inactive children included, and gives them the group colour.
+        /// Collects the lines again, inactive children included, and gives them the group colour once
+        /// one has been set; until then they keep the colours they were given (MountainGenerator
+        /// colours its lines before refreshing).
         /// </summary>
         public void Refresh()
         {
             lines = GetComponentsInChildren<LineRenderer>(true);
-            ApplyColor();
+            if (lineColorSet)
+            {
+                ApplyColor();
+            }
         }
 
         private void ApplyColor()

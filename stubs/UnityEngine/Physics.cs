@@ -59,6 +59,8 @@ namespace UnityEngine
         private static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         private static HashSet<long> contacts = new HashSet<long>();
         private static int nextColliderId;
+        // Layer pairs that don't collide (the project's layer collision matrix); bit b of ignoredLayers[a].
+        private static readonly int[] ignoredLayers = new int[32];
 
         internal struct Box
         {
@@ -111,6 +113,19 @@ namespace UnityEngine
             bodies.Clear();
             contacts = new HashSet<long>();
             gravity = new Vector3(0f, -9.81f, 0f);
+            Array.Clear(ignoredLayers, 0, ignoredLayers.Length);
+        }
+
+        /// <summary>Colliders on these two layers neither touch nor block each other (queries are not affected).</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        {
+            if (ignore) { ignoredLayers[layer1] |= 1 << layer2; ignoredLayers[layer2] |= 1 << layer1; }
+            else { ignoredLayers[layer1] &= ~(1 << layer2); ignoredLayers[layer2] &= ~(1 << layer1); }
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
+        {
+            return (ignoredLayers[layer1] & (1 << layer2)) != 0;
         }
 
         // ---------------------------------------------------------------- queries
@@ -234,6 +249,7 @@ namespace UnityEngine
                 {
                     Shape b = after[j];
                     if (a.body == null && b.body == null) continue;
+                    if (GetIgnoreLayerCollision(a.collider.gameObject.layer, b.collider.gameObject.layer)) continue;
                     if (a.body != null && ReferenceEquals(a.body, b.body)) continue;
                     if (!InContact(a, b, moved)) continue;
                     long key = PairKey(a.collider, b.collider);
@@ -282,6 +298,7 @@ namespace UnityEngine
 
         private static void Integrate(Rigidbody rb, float dt, List<Shape> shapes, List<Shape> statics, Dictionary<Rigidbody, Vector3> moved)
         {
+            statics = statics.FindAll(s => !GetIgnoreLayerCollision(rb.gameObject.layer, s.collider.gameObject.layer));
             Vector3 v = rb.velocity;
             Vector3 acc = rb.pendingAcceleration;
             if (rb.useGravity) acc += gravity;

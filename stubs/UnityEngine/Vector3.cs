@@ -146,41 +146,8 @@ namespace UnityEngine
             double ma = a.magnitude;
             double mb = b.magnitude;
             if (ma < kEpsilon || mb < kEpsilon) return LerpUnclamped(a, b, t);
-            double len = ma + (mb - ma) * t;
-            double ax = a.x / ma, ay = a.y / ma, az = a.z / ma;
-            double bx = b.x / mb, by = b.y / mb, bz = b.z / mb;
-            double dot = ax * bx + ay * by + az * bz;
-            if (dot > 1.0) dot = 1.0;
-            if (dot < -1.0) dot = -1.0;
-            double omega = Math.Acos(dot);
-            double dx, dy, dz;
-            if (omega < 1e-9)
-            {
-                dx = ax + (bx - ax) * t; dy = ay + (by - ay) * t; dz = az + (bz - az) * t;
-            }
-            else
-            {
-                // Axis of rotation; for opposite vectors pick any perpendicular one.
-                double px, py, pz;
-                if (Math.PI - omega < 1e-6)
-                {
-                    Vector3 perp = AnyPerpendicular(new Vector3((float)ax, (float)ay, (float)az));
-                    px = perp.x; py = perp.y; pz = perp.z;
-                }
-                else
-                {
-                    // Component of b orthogonal to a, normalised.
-                    px = bx - ax * dot; py = by - ay * dot; pz = bz - az * dot;
-                    double pm = Math.Sqrt(px * px + py * py + pz * pz);
-                    px /= pm; py /= pm; pz /= pm;
-                }
-                double ang = omega * t;
-                double c = Math.Cos(ang), s = Math.Sin(ang);
-                dx = ax * c + px * s; dy = ay * c + py * s; dz = az * c + pz * s;
-            }
-            double dm = Math.Sqrt(dx * dx + dy * dy + dz * dz);
-            if (dm > 0) { dx /= dm; dy /= dm; dz /= dm; }
-            return new Vector3((float)(dx * len), (float)(dy * len), (float)(dz * len));
+            double omega = AngleBetween(a, b);
+            return Turn(a, b, omega, omega * t, ma + (mb - ma) * t);
         }
 
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -201,22 +168,34 @@ namespace UnityEngine
             else newLen = Math.Max(mt, mc - maxMagnitudeDelta);
             if (mc < kEpsilon || mt < kEpsilon)
                 return MoveTowards(current, target, maxMagnitudeDelta);
+            double omega = AngleBetween(current, target);
+            // A negative delta does not turn away.
+            double ang = Math.Max(0, Math.Min(omega, (double)maxRadiansDelta));
+            return Turn(current, target, omega, ang, newLen);
+        }
 
-            double ax = current.x / mc, ay = current.y / mc, az = current.z / mc;
-            double bx = target.x / mt, by = target.y / mt, bz = target.z / mt;
-            double dot = ax * bx + ay * by + az * bz;
-            if (dot > 1.0) dot = 1.0;
-            if (dot < -1.0) dot = -1.0;
-            double omega = Math.Acos(dot);
-            double ang = Math.Min(omega, (double)maxRadiansDelta);
-            if (ang < 0) ang = 0; // a negative delta does not turn away
+        // The angle in radians between the directions of two non-zero vectors.
+        static double AngleBetween(Vector3 a, Vector3 b)
+        {
+            double dot = ((double)a.x * b.x + (double)a.y * b.y + (double)a.z * b.z) / (a.magnitude * (double)b.magnitude);
+            return Math.Acos(Math.Max(-1.0, Math.Min(1.0, dot)));
+        }
+
+        // The direction of a turned by ang radians towards the direction of b (omega apart), given the length len.
+        static Vector3 Turn(Vector3 a, Vector3 b, double omega, double ang, double len)
+        {
+            double ma = a.magnitude, mb = b.magnitude;
+            double ax = a.x / ma, ay = a.y / ma, az = a.z / ma;
+            double bx = b.x / mb, by = b.y / mb, bz = b.z / mb;
             double dx, dy, dz;
             if (omega < 1e-9 || ang >= omega)
             {
-                dx = bx; dy = by; dz = bz;
+                double t = omega < 1e-9 ? 1.0 : ang / omega;
+                dx = ax + (bx - ax) * t; dy = ay + (by - ay) * t; dz = az + (bz - az) * t;
             }
             else
             {
+                // Axis of rotation: the part of b orthogonal to a; for opposite vectors any perpendicular one.
                 double px, py, pz;
                 if (Math.PI - omega < 1e-6)
                 {
@@ -225,6 +204,7 @@ namespace UnityEngine
                 }
                 else
                 {
+                    double dot = Math.Cos(omega);
                     px = bx - ax * dot; py = by - ay * dot; pz = bz - az * dot;
                     double pm = Math.Sqrt(px * px + py * py + pz * pz);
                     px /= pm; py /= pm; pz /= pm;
@@ -232,7 +212,9 @@ namespace UnityEngine
                 double c = Math.Cos(ang), s = Math.Sin(ang);
                 dx = ax * c + px * s; dy = ay * c + py * s; dz = az * c + pz * s;
             }
-            return new Vector3((float)(dx * newLen), (float)(dy * newLen), (float)(dz * newLen));
+            double dm = Math.Sqrt(dx * dx + dy * dy + dz * dz);
+            if (dm > 0) { dx /= dm; dy /= dm; dz /= dm; }
+            return new Vector3((float)(dx * len), (float)(dy * len), (float)(dz * len));
         }
 
         internal static Vector3 AnyPerpendicular(Vector3 v)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -27,18 +28,29 @@ namespace Tests.Support
             EngineHost.LogToConsole = false;
             PlayerPrefs.DeleteAll();
             UnityEngine.Random.InitState(12345);
-            foreach (Type type in typeof(Assets.Scripts.Player).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            foreach (var (field, value) in InitialStatics.Value)
             {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                {
-                    if (!field.IsLiteral && !field.IsInitOnly)
-                    {
-                        field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
-                    }
-                }
-                type.TypeInitializer?.Invoke(null, null);
+                field.SetValue(null, value);
+            }
+            foreach (object collection in StaticCollections.Value)
+            {
+                collection.GetType().GetMethod("Clear", Type.EmptyTypes).Invoke(collection, null);
             }
         }
+
+        static IEnumerable<FieldInfo> Statics() =>
+            typeof(Assets.Scripts.Player).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                .Where(f => !f.IsLiteral);
+
+        /// <summary>The scripts' static fields as a fresh run starts with them.</summary>
+        static readonly Lazy<(FieldInfo, object)[]> InitialStatics = new Lazy<(FieldInfo, object)[]>(() =>
+            Statics().Where(f => !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToArray());
+
+        /// <summary>Static collections (registries of live objects) that a fresh run starts empty.</summary>
+        static readonly Lazy<object[]> StaticCollections = new Lazy<object[]>(() =>
+            Statics().Where(f => f.IsInitOnly).Select(f => f.GetValue(null))
+                .Where(v => v != null && v.GetType().GetMethod("Clear", Type.EmptyTypes) != null).ToArray());
 
         /// <summary>An inactive object, so its components' fields can be set before Awake.</summary>
         protected static GameObject Inactive(string name, GameObject parent = null)

@@ -161,10 +161,12 @@ namespace Tests.Support
             Fighter.AddComponent<Orbiter>();
             Fighter.AddComponent<Flasher>();
             Fighter.AddComponent<MissileLauncher>();
-            Fighter.AddComponent<Fighter>();
+            var fighter = Fighter.AddComponent<Fighter>();
+            EngineHost.SetField(fighter, "spawnSound", World.Clip("spawn", 0.5f));
+            EngineHost.SetField(fighter, "damageSounds", new[] { World.Clip("hit", 0.2f) });
             Abductor = Enemy("Abductor", 1000, false);
             Abductor.AddComponent<AudioSource>();
-            Abductor.AddComponent<Abductor>();
+            EngineHost.SetField(Abductor.AddComponent<Abductor>(), "damageSounds", new[] { World.Clip("hit", 0.2f) });
         }
 
         /// <summary>The parts every enemy prefab shares; landers also get their claws, second audio source and radar blip.</summary>
