@@ -116,7 +116,7 @@ namespace Assets.Scripts
         private void OnCollisionEnter(Collision collision)
         {
             // Pulled into the head boss's mouth: lost.
-            if (collision.gameObject.GetComponent<HeadBossMouth>() != null)
+            if (collision.collider.GetComponent<HeadBossMouth>() != null)
             {
                 OnDestroyed();
             }

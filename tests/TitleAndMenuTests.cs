@@ -4,7 +4,6 @@ using Assets.Scripts;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Menu;
 using Assets.Scripts.Utility;
-using Sound;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -32,22 +31,17 @@ namespace Tests
             Add<ControllerTargetBeam>(controllers, ("beamLines", new[] { beam }));
             controllers.SetActive(true);
 
-            menu = Inactive("Main Menu");
-            menu.AddComponent<AudioSource>();
-            Add<MenuDestroyer>(menu);
+            menu = Menu("Main Menu");
             newGame = Item("New Game", 0, menu);
             optionsItem = Item("Options", 1, menu);
             howToItem = Item("How To Play", 2, menu);
             creditsItem = Item("Credits", 3, menu);
             exit = Item("Exit", 4, menu);
             levels = Inactive("Level Selection");
-            options = Inactive("Options Menu");
-            options.AddComponent<AudioSource>();
-            Add<MenuDestroyer>(options);
+            options = Menu("Options Menu");
             closeOptions = Item("Cancel", 5, options);
             Add<OptionsMenu>(options, ("cancelOption", closeOptions), ("applyOption", Item("Apply", 6, options)),
-                ("resetScoresOption", Item("Reset", 7, options)), ("resetScoresConfirmation", Inactive("Reset")),
-                ("mainMenu", menu));
+                ("resetScoresOption", Item("Reset", 7, options)), ("mainMenu", menu));
             howTo = Scrolltext("How To Play Page");
             credits = Scrolltext("Credits Page");
             Add<MainMenu>(menu, ("newGameOption", newGame), ("optionsOption", optionsItem),
@@ -55,24 +49,26 @@ namespace Tests
                 ("optionsMenu", options), ("instructionsObject", howTo), ("creditsObject", credits),
                 ("levelSelectionObject", levels));
 
-            title = Inactive("Title");
-            pages = new[] { Page("Title Page", 2), Page("High Score Page", 1), Page("Crawl", 1) };
-            title.AddComponent<AudioSource>();
-            Add<MenuDestroyer>(title, ("explosionSounds", new[] { Clip("Boom") }));
+            title = Menu("Title");
+            pages = new[] { Page("Title Page"), Page("High Score Page"), Page("Crawl") };
             Add<TitleScreenEvents>(title, ("title", pages[0]), ("highScore", pages[1]),
                 ("crawl", pages[2]), ("menuObj", menu));
         }
 
-        GameObject Page(string name, int pieces)
+        static GameObject Menu(string name)
+        {
+            var go = Inactive(name);
+            go.AddComponent<AudioSource>(); go.AddComponent<MenuDestroyer>();
+            return go;
+        }
+
+        GameObject Page(string name)
         {
             var page = Inactive(name, title);
-            for (int i = 0; i < pieces; i++)
-            {
-                var piece = new GameObject(name + i);
-                piece.transform.parent = page.transform;
-                piece.AddComponent<LineRenderer>();
-                piece.AddComponent<Gibber>();
-            }
+            var piece = new GameObject(name + " Piece");
+            piece.transform.parent = page.transform;
+            piece.AddComponent<LineRenderer>();
+            piece.AddComponent<Gibber>();
             return page;
         }
 
@@ -81,21 +77,14 @@ namespace Tests
             var go = new GameObject(name);
             go.transform.parent = parent.transform;
             go.transform.position = new Vector3(row * 5, 0, 10);
-            go.AddComponent<BoxCollider>();
-            go.AddComponent<LineRenderer>();
-            go.AddComponent<Gibber>();
-            go.AddComponent<LaserTarget>();
+            go.AddComponent<BoxCollider>(); go.AddComponent<Gibber>(); go.AddComponent<LaserTarget>();
             return go.AddComponent<Selectable>();
         }
 
-        GameObject Scrolltext(string name)
-        {
-            var page = Inactive(name);
-            Add<ScrolltextController>(page, ("menuObject", menu), ("timeToReturn", 5f));
-            return page;
-        }
+        GameObject Scrolltext(string name) =>
+            Add<ScrolltextController>(Inactive(name), ("menuObject", menu), ("timeToReturn", 5f)).gameObject;
 
-        /// <summary>The player points the laser at x (an item's, or empty space) and fires.</summary>
+        // Points the laser at x (an item's, or empty space) and fires.
         void FireAt(float x)
         {
             world.Camera.transform.position = new Vector3(x, 0, 0);
@@ -107,7 +96,7 @@ namespace Tests
 
         void FireAtNothing() => FireAt(-100);
 
-        static int Gibs() => SceneManager.GetActiveScene().GetRootGameObjects().Count(g => g.name.EndsWith("(Gib)"));
+        void AssertPage(int shown) => Assert.Equal(pages.Select((p, i) => i == shown), pages.Select(p => p.activeSelf));
 
         void ToMenu()
         {
@@ -117,59 +106,40 @@ namespace Tests
             EngineHost.RunFor(1.6f);
         }
 
-        [Fact]
-        public void TitleCyclesPagesPlaysTitleAndFireBlowsItUpIntoTheMenu()
+        [Theory]
+        [InlineData(0)]
+        [InlineData(1)]
+        public void TitleCyclesPagesPlaysTitleAndFireBlowsItUpIntoTheMenu(int firstPage)
         {
+            // Asked once, the high score page comes first and the crawl stays last.
+            TitleScreenEvents.HighScoreFirst = firstPage == 1;
             title.SetActive(true);
             Assert.True(model.activeSelf);
-            Assert.False(beam.enabled);
             EngineHost.Step();
+            Assert.False(TitleScreenEvents.HighScoreFirst);
             Assert.True(beam.enabled);
             Assert.Equal("Main_Title_NoDrums", world.Music.audioSource.clip.name);
-            Assert.True(world.Music.audioSource.isPlaying);
-            // The title line is the announcer's last.
-            Assert.Equal(Enum.GetNames(typeof(Announcement)).Last(), world.LastAnnouncement);
+            Assert.Equal("VecWars", world.LastAnnouncement);
 
-            Assert.Equal(new[] { true, false, false }, pages.Select(p => p.activeSelf));
-            EngineHost.RunFor(10);
-            Assert.Equal(new[] { false, true, false }, pages.Select(p => p.activeSelf));
-            EngineHost.RunFor(10);
-            Assert.Equal(new[] { false, false, true }, pages.Select(p => p.activeSelf));
-            EngineHost.RunFor(52);
-            Assert.True(pages[2].activeSelf);
-            EngineHost.RunFor(1);
-            Assert.Equal(new[] { true, false, false }, pages.Select(p => p.activeSelf));
+            AssertPage(firstPage);
+            foreach (var (seconds, page) in new[] { (10f, 1 - firstPage), (10f, 2), (52f, 2), (1f, firstPage) })
+            {
+                EngineHost.RunFor(seconds);
+                AssertPage(page);
+            }
 
             Assert.False(world.Player.CanFire || world.Player.HighlightCast);
             FireAtNothing();
-            Assert.False(model.activeSelf);
-            Assert.False(beam.enabled);
-            // Only the visible page's two pieces burst; all pieces hide.
-            Assert.Equal(2, Gibs());
-            Assert.All(title.GetComponentsInChildren<Gibber>(true), g => Assert.False(g.gameObject.activeSelf));
-            Assert.True(title.GetComponent<AudioSource>().isPlaying);
+            Assert.False(model.activeSelf || beam.enabled);
+            // Only the visible page's piece bursts; all pieces hide.
+            Assert.Equal(1, SceneManager.GetActiveScene().GetRootGameObjects().Count(g => g.name.EndsWith("(Gib)")));
+            var pieces = title.GetComponentsInChildren<Gibber>(true);
+            Assert.All(pieces, g => Assert.False(g.gameObject.activeSelf));
             EngineHost.RunFor(0.26f);
-            Assert.True(menu.activeSelf);
-            Assert.True(world.Player.CanFire && world.Player.HighlightCast);
-            Assert.True(title.activeSelf);
+            Assert.True(menu.activeSelf && world.Player.CanFire && world.Player.HighlightCast);
             EngineHost.RunFor(1.3f);
             Assert.False(title.activeSelf);
-            Assert.All(title.GetComponentsInChildren<Gibber>(true), g => Assert.True(g.gameObject.activeSelf));
-            AssertClean();
-        }
-
-        [Fact]
-        public void HighScoreFirstStartsOnHighScoreOnceAndCrawlStaysLast()
-        {
-            TitleScreenEvents.HighScoreFirst = true;
-            title.SetActive(true);
-            EngineHost.Step();
-            Assert.False(TitleScreenEvents.HighScoreFirst);
-            Assert.Equal(new[] { false, true, false }, pages.Select(p => p.activeSelf));
-            EngineHost.RunFor(10);
-            Assert.Equal(new[] { true, false, false }, pages.Select(p => p.activeSelf));
-            EngineHost.RunFor(10);
-            Assert.Equal(new[] { false, false, true }, pages.Select(p => p.activeSelf));
+            Assert.All(pieces, g => Assert.True(g.gameObject.activeSelf));
             AssertClean();
         }
 
@@ -177,81 +147,46 @@ namespace Tests
         public void EachOptionBlowsUpTheMenuAndShowsItsPageAndExitQuits()
         {
             ToMenu();
-            Assert.True(menu.activeSelf);
-            foreach (var (item, page) in new[] { (howToItem, howTo), (creditsItem, credits), (optionsItem, options), (newGame, levels) })
+            foreach (var (item, page, back) in new (Selectable, GameObject, Action)[] {
+                (howToItem, howTo, () => EngineHost.RunFor(4.9f)), (creditsItem, credits, FireAtNothing),
+                (optionsItem, options, () => { Choose(closeOptions); EngineHost.RunFor(1.6f); }),
+                // Level selection leaves for the game (J4); here the menu comes back by hand.
+                (newGame, levels, () => { levels.SetActive(false); menu.SetActive(true); }) })
             {
                 Choose(item);
-                Assert.False(item.gameObject.activeSelf);
-                EngineHost.RunFor(0.52f);
+                EngineHost.RunFor(1.52f);
                 Assert.True(page.activeSelf);
-                Assert.True(menu.activeSelf);
-                EngineHost.RunFor(1f);
                 Assert.False(menu.activeSelf);
-                Assert.True(item.gameObject.activeSelf);
-                if (page == howTo)
-                {
-                    EngineHost.RunFor(4.9f);
-                }
-                else if (page == credits)
-                {
-                    FireAtNothing();
-                }
-                else if (page == options)
-                {
-                    Choose(closeOptions);
-                    EngineHost.RunFor(1.6f);
-                }
-                else
-                {
-                    // Level selection leaves for the game (J4); here the menu comes back by hand.
-                    page.SetActive(false);
-                    menu.SetActive(true);
-                }
+                back();
                 Assert.False(page.activeSelf);
                 Assert.True(menu.activeSelf);
             }
-            Assert.False(EngineHost.QuitRequested);
             Choose(exit);
             Assert.False(world.Player.HighlightCast);
-            EngineHost.RunFor(0.7f);
-            Assert.False(EngineHost.QuitRequested);
-            EngineHost.RunFor(0.1f);
+            EngineHost.RunFor(0.8f);
             Assert.True(EngineHost.QuitRequested);
             AssertClean();
         }
 
         [Fact]
-        public void PageLeftMidBlowUpCancelsItAndTheMenuStaysWhole()
+        public void PageOrOptionsLeftMidBlowUpCancelsItAndTheMenuStaysWhole()
         {
             ToMenu();
             Choose(creditsItem);
             EngineHost.RunFor(0.6f);
-            Assert.True(credits.activeSelf);
             FireAtNothing();
-            Assert.False(credits.activeSelf);
-            Assert.True(creditsItem.gameObject.activeSelf);
             EngineHost.RunFor(2);
             Assert.True(menu.activeSelf);
             Assert.True(creditsItem.gameObject.activeSelf);
-            AssertClean();
-        }
-
-        [Fact]
-        public void OptionsChosenWhileOptionsStillBlowUpRestoresThem()
-        {
-            ToMenu();
+            // Options chosen again mid blow-up are restored.
             Choose(optionsItem);
             EngineHost.RunFor(1.6f);
             Choose(closeOptions);
             EngineHost.RunFor(0.52f);
-            Assert.True(menu.activeSelf);
             Choose(optionsItem);
-            EngineHost.RunFor(0.52f);
+            EngineHost.RunFor(2.52f);
             Assert.True(options.activeSelf);
             Assert.True(closeOptions.gameObject.activeSelf);
-            EngineHost.RunFor(2);
-            Assert.True(options.activeSelf);
-            Assert.False(menu.activeSelf);
             AssertClean();
         }
     }

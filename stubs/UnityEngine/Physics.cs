@@ -38,7 +38,8 @@ namespace UnityEngine
             _rigidbody = otherBody;
         }
 
-        public GameObject gameObject { get { return _collider.gameObject; } }
+        // The object hit: the one carrying the other collider's Rigidbody where there is one, else the collider's own.
+        public GameObject gameObject { get { return _rigidbody != null ? _rigidbody.gameObject : _collider.gameObject; } }
         public Collider collider { get { return _collider; } }
         public Rigidbody rigidbody { get { return _rigidbody; } }
         public Transform transform { get { return _collider.transform; } }
