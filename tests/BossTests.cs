@@ -108,7 +108,8 @@ public class BossTests : EngineTest
             var cannon = Part("Cannon", boss, x, 0, 0);
             var model = With(Inactive("Model", cannon), typeof(LineRenderer), typeof(Gibber));
             Add<LineGroup>(model, ("initialColor", Color.red));
-            Add<BossCannon>(cannon, ("missileDelayEasy", 2f), ("hitPointsEasy", 3), ("model", model));
+            Add<BossCannon>(cannon, ("missileDelayEasy", 2f), ("hitPointsEasy", 3), ("missileDelayMedium", 1.5f),
+                ("hitPointsMedium", 5), ("missileDelayHard", 1f), ("hitPointsHard", 7), ("model", model));
             return cannon;
         }).ToArray();
         EngineHost.SetField(spawn, "mainBossController", Add<Boss1>(boss, ("score", 5000), ("cannons", cannons),
@@ -184,6 +185,20 @@ public class BossTests : EngineTest
         Assert.Single(Spawned("LargeExplosion"));
         Assert.Single(scene.GetRootGameObjects(), g => g.name == "Boss1(Clone) (Gib)");
         ClearMissilesAndEndWave();
+        AssertClean();
+    }
+
+    // Each later cannon boss wave is harder: medium on the second, hard from the third.
+    [Theory]
+    [InlineData(12, 5, 1.5f)]
+    [InlineData(20, 7, 1f)]
+    public void CannonDifficultyFollowsTheLevel(int level, int hitPoints, float missileDelay)
+    {
+        Play(level);
+        var cannons = Field<GameObject[]>(Spawned("Boss1").Single().GetComponent<Boss1>(), "cannons");
+        Until(() => cannons[0].activeSelf, 6f);
+        Assert.All(cannons, c => Assert.Equal((hitPoints, missileDelay),
+            (c.GetComponent<HealthTracker>().hitPoints, Field<float>(c.GetComponent<BossCannon>(), "missileDelay"))));
         AssertClean();
     }
 
