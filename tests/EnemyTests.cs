@@ -21,8 +21,6 @@ namespace Tests
 
         public EnemyTests()
         {
-            // A static readonly set that EngineTest's reset doesn't renew: a fresh run starts empty.
-            EnemyMissile.LiveEnemyMissiles.Clear();
             world = new World();
             game = new GameScene(world, "Boss");
             world.Prefab("Boss");
@@ -35,7 +33,6 @@ namespace Tests
             world.Camera.gameObject.AddComponent<BoxCollider>();
             // The orbiter steers the fighter by forces, so its body is not kinematic.
             game.Fighter.GetComponent<Rigidbody>().isKinematic = false;
-            EngineHost.SetField(game.Fighter.GetComponent<Fighter>(), "damageSounds", new[] { Clip("f") });
         }
 
         void Load(int level)
@@ -97,7 +94,7 @@ namespace Tests
             Assert.True(crate.IsMoving());
             var blip = Field<GameObject>(lander.GetComponent<RadarTrackable>(), "blip");
             var shown = new HashSet<bool>();
-            Until(() => shown.Add(blip.activeSelf) && shown.Count == 2, 1);
+            Until(() => { shown.Add(blip.activeSelf); return shown.Count == 2; }, 1);
 
             Until(() => !crate.gameObject.activeSelf);
             Assert.Equal(0f, lander.transform.position.y, 3);

@@ -60,13 +60,12 @@ namespace Tests
         {
             world.Fill("Title Screen", () =>
             {
-                var logo = new GameObject("Title");
-                title = Add<LineGroup>(logo);
+                title = Add<LineGroup>(new GameObject("Title"));
                 levels = Menu("Level Selection");
                 easy = Item("Easy", levels);
                 medium = Lockable("Medium", 4);
                 hard = Lockable("Hard", 8);
-                Add<LevelSelector>(levels, ("easy", easy), ("medium", medium), ("hard", hard), ("titleFader", Add<Fader>(logo)));
+                Add<LevelSelector>(levels, ("easy", easy), ("medium", medium), ("hard", hard), ("titleFader", Add<Fader>(title.gameObject)));
                 newGame = Item("New Game", levels);
                 Add<NewGameOption>(newGame.gameObject);
                 Add<Gibber>(easy.gameObject); // bursts with the menu
@@ -85,7 +84,7 @@ namespace Tests
             return go.GetComponent<Selectable>();
         }
 
-        // Collider, highlighter, wave and bonus texts off and locked text on, or the reverse.
+        // Locked: collider, highlighter, wave and bonus texts off, locked text on.
         static void AssertLocked(Selectable item, bool locked) => Assert.Equal(new[] { !locked, !locked, !locked, !locked, locked },
             new[] { item.GetComponent<Collider>().enabled, item.GetComponent<Highlighter>().enabled }
                 .Concat(item.GetComponentsInChildren<Transform>(true).Skip(1).Select(t => t.gameObject.activeSelf)));
@@ -172,7 +171,7 @@ namespace Tests
             EngineHost.RunFor(1.6f);
             Assert.True(mainMenu.activeSelf);
 
-            // Shown again with a second mode and a headset; bloom, resolution and mode wrap both ways.
+            // Shown again with a second mode and a headset; bloom, resolution and mode wrap.
             EngineHost.SetDisplayModes(new[] { Hd60, Hd144 }, Hd60);
             EngineHost.HeadsetPresent = true; VRToggle.SetVREnabled(true); vr.gameObject.SetActive(true);
             options.SetActive(true);
@@ -186,8 +185,9 @@ namespace Tests
             Press(vr, "down"); Press(vr, "up");
 
             Choose(apply);
+            EngineHost.RunFor(1.6f);
 
-            Assert.Equal(((9, 1, 1), false, false), (Saved, world.Player.VR, Preferences.GetVRPreferred()));
+            Assert.Equal(((9, 1, 1), false, false, false), (Saved, world.Player.VR, Preferences.GetVRPreferred(), options.activeSelf));
             Assert.Equal((Hd144, Hd144, FullScreenMode.ExclusiveFullScreen, FullScreenMode.ExclusiveFullScreen),
                 (Screen.currentResolution, Preferences.GetResolution(), Screen.fullScreenMode, Preferences.GetFullScreen()));
             AssertClean();
