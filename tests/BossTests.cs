@@ -25,14 +25,14 @@ public class BossTests : EngineTest
     {
         world = new World();
         game = new GameScene(world, "Boss1", "HeadBoss");
-        foreach (var name in new[] { "EnemyFireSparks", "Explosion", "SmallExplosion", "LargeExplosion" })
+        foreach (var name in new[] { "SmallExplosion", "LargeExplosion" })
             world.Prefab(name);
         With(world.Prefab("PersistentAudioPlayer"), typeof(AudioSource), typeof(PersistentAudioPlayer));
         With(world.Prefab("WarpPortal"), typeof(SpawnEffect), typeof(WarpPortal));
         With(world.Prefab("SuctionRing"), typeof(LineRenderer), typeof(LineGroup), typeof(SuctionRing));
         // The bosses fire the enemy missile, slowed so none reaches the player.
         game.EnemyMissile.name = "BossMissile";
-        foreach (var (field, value) in new (string, object)[] { ("explosionPrefab", "Explosion"), ("easyVelocity", 5f), ("hardVelocity", 5f) })
+        foreach (var (field, value) in new (string, object)[] { ("easyVelocity", 5f), ("hardVelocity", 5f) })
             EngineHost.SetField(game.EnemyMissile.GetComponent<EnemyMissile>(), field, value);
         CannonBoss();
         HeadBoss();

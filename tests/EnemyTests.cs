@@ -24,13 +24,9 @@ namespace Tests
             world = new World();
             game = new GameScene(world, "Boss");
             world.Prefab("Boss");
-            world.Prefab("EnemyFireSparks");
-            world.Prefab("Blast");
-            EngineHost.SetField(game.EnemyMissile.GetComponent<EnemyMissile>(), "explosionPrefab", "Blast");
             // The project's layers: enemy missiles (11) pass through enemies (10) and hit the player.
             game.EnemyMissile.layer = 11;
             Physics.IgnoreLayerCollision(10, 11);
-            world.Camera.gameObject.AddComponent<BoxCollider>();
             // The orbiter steers the fighter by forces, so its body is not kinematic.
             game.Fighter.GetComponent<Rigidbody>().isKinematic = false;
         }
@@ -38,7 +34,6 @@ namespace Tests
         void Load(int level)
         {
             game.Load(level);
-            new GameObject("Tractor Beam").AddComponent<TractorBeam>();
             var alert = Inactive("Missile Alert");
             beep = alert.AddComponent<AudioSource>();
             beep.clip = Clip("beep", 0.5f);
@@ -181,7 +176,7 @@ namespace Tests
             Until(() => !missile.activeSelf, 5);
             Assert.Equal(2, world.Player.CurrentShields);
             Assert.False(beep.isPlaying);
-            Assert.InRange(Live<Transform>().Single(t => t.name.StartsWith("Blast")).position.magnitude, 0, 3);
+            Assert.InRange(Live<Transform>().Single(t => t.name.StartsWith("Explosion")).position.magnitude, 0, 3);
 
             Shoot(fighter);
             Assert.False(fighter.gameObject.activeSelf);
@@ -216,7 +211,7 @@ namespace Tests
             game.Manager.Lose(GameOverReason.NoMoreCrates);
             Assert.All(left, m => Assert.False(m.activeSelf));
             Assert.Empty(EnemyMissile.LiveEnemyMissiles);
-            Assert.Equal(4, Live<Transform>().Count(t => t.name.StartsWith("Blast")));
+            Assert.Equal(4, Live<Transform>().Count(t => t.name.StartsWith("Explosion")));
             Assert.False(beep.isPlaying);
             AssertClean();
         }

@@ -26,24 +26,11 @@ namespace Tests
             game = new GameScene(world, "BossA", "BossB");
             world.Prefab("BossA");
             world.Prefab("BossB");
-            world.Prefab("EnemyFireSparks");
-            world.Prefab("Explosion");
             var missile = world.Prefab("PlayerMissile");
             missile.AddComponent<Rigidbody>().useGravity = false;
             missile.AddComponent<PlayerMissile>();
-            EngineHost.SetField(game.Fighter.GetComponent<Fighter>(), "damageSounds", new[] { Clip("hit") });
-            EngineHost.SetField(game.Abductor.GetComponent<Abductor>(), "damageSounds", new[] { Clip("hit") });
-            EngineHost.SetField(game.EnemyMissile.GetComponent<EnemyMissile>(), "explosionPrefab", "Explosion");
-            // The player's head, which enemy missiles hit.
-            world.Camera.gameObject.AddComponent<BoxCollider>();
         }
 
-        /// <summary>Loads Game; the scene's tractor beam (abductors need it) is added once Game is active.</summary>
-        void Load(int level, int bonus = 0)
-        {
-            game.Load(level, bonus);
-            new GameObject("Tractor Beam").AddComponent<TractorBeam>();
-        }
 
         static string Text(Component c) => Field<string>(c.GetComponent<DynamicText>(), "text");
 
@@ -63,7 +50,7 @@ namespace Tests
             var levels = new List<int>();
             GameManager.OnGameStart += () => starts++;
             GameManager.OnNewLevelListener += levels.Add;
-            Load(5, 15000);
+            game.Load(5, 15000);
             EngineHost.RunFor(2);
 
             Assert.Equal(8, Live<Crate>().Length);
@@ -104,7 +91,7 @@ namespace Tests
         public void WaveEndWaitsForMissilesAndLandingAndOnlyRaisesTheBestWave()
         {
             Progress.SetHighestCompletedWave(7);
-            Load(1);
+            game.Load(1);
             world.Player.StartLevitating(10);
             game.Manager.CheatEndLevel();
             EngineHost.RunFor(2);
@@ -124,7 +111,7 @@ namespace Tests
         [Fact]
         public void EveryFourthWaveBringsABossAndFromWaveNineGroupsLeadWithASuperLander()
         {
-            Load(8);
+            game.Load(8);
             EngineHost.RunFor(10);
             var names = game.Manager.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name).ToList();
             Assert.Contains("BossB(Clone)", names);
@@ -133,7 +120,7 @@ namespace Tests
             Assert.Empty(Live<Fighter>());
             SceneManager.UnloadSceneAsync("Game");
             EngineHost.Step();
-            Load(9);
+            game.Load(9);
             Assert.Equal(new[] { "SuperLander(Clone)" }.Concat(Enumerable.Repeat("Lander(Clone)", 4)), Live<Lander>().Select(l => l.name));
             AssertClean();
         }
@@ -141,7 +128,7 @@ namespace Tests
         [Fact]
         public void AbductorsComeOneAtATimeUpToTheWavesCap()
         {
-            Load(5);
+            game.Load(5);
             int spawns = 0, alive = 0, quiet = 0;
             while (quiet < 45)
             {
@@ -173,7 +160,7 @@ namespace Tests
             int loses = 0;
             GameManager.OnLose += () => loses++;
             EngineHost.SetField(game.EnemyMissile.GetComponent<EnemyMissile>(), "easyVelocity", 1f);
-            Load(1);
+            game.Load(1);
             var missile = FireMissile(new Vector3(0, 0, 900));
             var heard = new HashSet<string>();
             while (!game.Manager.Lost && EngineHost.FrameCount < 5000)
@@ -203,7 +190,7 @@ namespace Tests
         [Fact]
         public void ShootingACrateIsAnnouncedAndLosingTheLastShieldEndsWithAHighScore()
         {
-            Load(1);
+            game.Load(1);
             world.Camera.transform.LookAt(Live<Crate>()[0].transform.position);
             EngineHost.PressButton("Fire1");
             EngineHost.Step();
@@ -230,7 +217,7 @@ namespace Tests
             var missileIcons = Icons(3);
             Add<PlayerShieldIndicator>(shieldIcons[0].transform.parent.gameObject, ("icons", shieldIcons)).gameObject.SetActive(true);
             Add<PlayerMissileIndicator>(missileIcons[0].transform.parent.gameObject, ("icons", missileIcons)).gameObject.SetActive(true);
-            Load(1);
+            game.Load(1);
             Assert.Equal("00000", Text(world.ScoreText));
             Assert.Equal(new[] { true, true, true, false, false }, Shown(shieldIcons));
             Assert.Equal(new[] { true, true, true }, Shown(missileIcons));

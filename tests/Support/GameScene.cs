@@ -128,12 +128,17 @@ namespace Tests.Support
             Child("Radar", root, true).AddComponent<Radar>();
             WaveLabel = Text<DynamicText>(Child("Wave", root, true));
             WaveLabel.gameObject.AddComponent<WaveText>();
+            Child("Tractor Beam", root, true).AddComponent<TractorBeam>();
             root.SetActive(true);
         }
 
         void BuildPrefabs()
         {
             World.Prefab("SpawnFlash").AddComponent<SpawnFlash>();
+            World.Prefab("EnemyFireSparks");
+            World.Prefab("Explosion");
+            // The player's head, which enemy missiles hit.
+            World.Camera.gameObject.AddComponent<BoxCollider>();
             var mountain = World.Prefab("Mountain");
             mountain.AddComponent<LineRenderer>();
 
@@ -153,7 +158,7 @@ namespace Tests.Support
             EnemyMissile.AddComponent<AudioSource>();
             EnemyMissile.AddComponent<HealthTracker>().startingHitPoints = 1;
             EnemyMissile.AddComponent<LaserTarget>();
-            EnemyMissile.AddComponent<global::EnemyMissile>();
+            EngineHost.SetField(EnemyMissile.AddComponent<global::EnemyMissile>(), "explosionPrefab", "Explosion");
 
             Lander = Enemy("Lander", 150, true);
             SuperLander = Enemy("SuperLander", 300, true);
