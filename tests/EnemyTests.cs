@@ -70,13 +70,6 @@ namespace Tests
 
         static string State(Lander l) => Field<object>(l, "state").ToString();
 
-        static GameObject Fire(Vector3 at)
-        {
-            GameObject missile = ObjectPool.GetObjectForType("EnemyMissile");
-            missile.GetComponent<EnemyMissile>().Fire(at);
-            return missile;
-        }
-
         [Fact]
         public void LanderGrabsACrateAndEscapesWithIt()
         {
@@ -191,8 +184,8 @@ namespace Tests
             var boss = new GameObject("Boss") { tag = "Boss" };
             boss.AddComponent<BoxCollider>().size = new Vector3(10, 10, 10);
             boss.transform.position = new Vector3(0, 0, 50);
-            var first = Fire(new Vector3(0, 0, 100));
-            var second = Fire(new Vector3(0, 60, 200));
+            var first = GameScene.FireMissile(new Vector3(0, 0, 100));
+            var second = GameScene.FireMissile(new Vector3(0, 60, 200));
             Assert.True(beep.isPlaying);
             EngineHost.RunFor(1);
             Assert.True(first.activeSelf);
@@ -207,7 +200,7 @@ namespace Tests
             Assert.Equal(2, world.Player.CurrentShields);
             Assert.False(beep.isPlaying);
 
-            var left = new[] { Fire(new Vector3(0, 0, 300)), Fire(new Vector3(300, 0, 0)) };
+            var left = new[] { GameScene.FireMissile(new Vector3(0, 0, 300)), GameScene.FireMissile(new Vector3(300, 0, 0)) };
             game.Manager.Lose(GameOverReason.NoMoreCrates);
             Assert.All(left, m => Assert.False(m.activeSelf));
             Assert.Empty(EnemyMissile.LiveEnemyMissiles);
@@ -232,7 +225,7 @@ namespace Tests
         public void NoMissileAlertOnBossWaves()
         {
             Load(4);
-            Fire(new Vector3(0, 0, 100));
+            GameScene.FireMissile(new Vector3(0, 0, 100));
             Assert.False(beep.isPlaying);
             AssertClean();
         }

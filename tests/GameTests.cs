@@ -36,13 +36,6 @@ namespace Tests
 
         T[] Live<T>() where T : Component => game.Manager.GetComponentsInChildren<T>();
 
-        static GameObject FireMissile(Vector3 from)
-        {
-            var missile = ObjectPool.GetObjectForType("EnemyMissile");
-            missile.GetComponent<EnemyMissile>().Fire(from);
-            return missile;
-        }
-
         [Fact]
         public void NewGamePlaysAWaveAndTheInterstitialStartsTheNext()
         {
@@ -96,7 +89,7 @@ namespace Tests
             game.Manager.CheatEndLevel();
             EngineHost.RunFor(2);
             Assert.False(game.Interstitial.activeSelf);
-            var missile = FireMissile(new Vector3(0, 0, 900));
+            var missile = GameScene.FireMissile(new Vector3(0, 0, 900));
             world.Player.StopLevitating();
             EngineHost.RunFor(1.1f);
             Assert.True(world.Player.IsLanded());
@@ -161,7 +154,7 @@ namespace Tests
             GameManager.OnLose += () => loses++;
             EngineHost.SetField(game.EnemyMissile.GetComponent<EnemyMissile>(), "easyVelocity", 1f);
             game.Load(1);
-            var missile = FireMissile(new Vector3(0, 0, 900));
+            var missile = GameScene.FireMissile(new Vector3(0, 0, 900));
             var heard = new HashSet<string>();
             while (!game.Manager.Lost && EngineHost.FrameCount < 5000)
             {
@@ -199,7 +192,7 @@ namespace Tests
             world.Player.Score = 5000;
             for (int i = 0; i < 3; i++)
             {
-                FireMissile(new Vector3(0, 0, 30));
+                GameScene.FireMissile(new Vector3(0, 0, 30));
                 EngineHost.RunFor(0.5f);
             }
             Assert.Equal(0, world.Player.CurrentShields);
@@ -233,7 +226,7 @@ namespace Tests
             Assert.Equal(130000, world.Player.NextRewardScore);
             Assert.Equal(4, world.Player.CurrentShields);
 
-            FireMissile(new Vector3(0, 0, 30));
+            GameScene.FireMissile(new Vector3(0, 0, 30));
             EngineHost.PressButton("Fire2");
             EngineHost.RunFor(0.5f);
             Assert.Equal(new[] { true, true, true, false, false }, Shown(shieldIcons));

@@ -8,6 +8,7 @@ using Assets.Scripts.Rendering;
 using Assets.Scripts.Scenery;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Menu;
+using Assets.Scripts.Utility;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -44,6 +45,14 @@ namespace Tests.Support
             LevelSelector.Bonus = bonus;
             SceneManager.LoadSceneAsync("Game", LoadSceneMode.Additive);
             EngineHost.Step(2);
+        }
+
+        /// <summary>An enemy missile from the pool, fired from a point as a launcher fires it.</summary>
+        public static GameObject FireMissile(Vector3 from)
+        {
+            var missile = ObjectPool.GetObjectForType("EnemyMissile");
+            missile.GetComponent<global::EnemyMissile>().Fire(from);
+            return missile;
         }
 
         static GameObject Child(string name, GameObject parent, bool active = false)
