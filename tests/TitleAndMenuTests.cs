@@ -119,7 +119,9 @@ namespace Tests
             Assert.False(TitleScreenEvents.HighScoreFirst);
             Assert.True(beam.enabled);
             Assert.Equal("Main_Title_NoDrums", world.Music.audioSource.clip.name);
-            Assert.Equal("VecWars", world.LastAnnouncement);
+            // The title line: the one announcement that no game event plays.
+            Assert.Equal(Enum.GetNames(typeof(Sound.Announcement)).Except(new[] { "PrepareForWarp", "Perfect", "GameOver",
+                "DefendTheCrates", "DontShootCrates", "CrateLost" }).Single(), world.LastAnnouncement);
 
             AssertPage(firstPage);
             foreach (var (seconds, page) in new[] { (10f, 1 - firstPage), (10f, 2), (52f, 2), (1f, firstPage) })
