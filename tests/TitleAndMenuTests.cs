@@ -55,12 +55,7 @@ namespace Tests
                 ("crawl", pages[2]), ("menuObj", menu));
         }
 
-        static GameObject Menu(string name)
-        {
-            var go = Inactive(name);
-            go.AddComponent<AudioSource>(); go.AddComponent<MenuDestroyer>();
-            return go;
-        }
+        static GameObject Menu(string name) => Add<MenuDestroyer>(Add<AudioSource>(Inactive(name)).gameObject).gameObject;
 
         GameObject Page(string name)
         {
@@ -84,7 +79,6 @@ namespace Tests
         GameObject Scrolltext(string name) =>
             Add<ScrolltextController>(Inactive(name), ("menuObject", menu), ("timeToReturn", 5f)).gameObject;
 
-        // Points the laser at x (an item's, or empty space) and fires.
         void FireAt(float x)
         {
             world.Camera.transform.position = new Vector3(x, 0, 0);
@@ -111,13 +105,12 @@ namespace Tests
         [InlineData(1)]
         public void TitleCyclesPagesPlaysTitleAndFireBlowsItUpIntoTheMenu(int firstPage)
         {
-            // Asked once, the high score page comes first and the crawl stays last.
+            // High score first when asked (once); the crawl stays last.
             TitleScreenEvents.HighScoreFirst = firstPage == 1;
             title.SetActive(true);
-            Assert.True(model.activeSelf);
             EngineHost.Step();
             Assert.False(TitleScreenEvents.HighScoreFirst);
-            Assert.True(beam.enabled);
+            Assert.True(model.activeSelf && beam.enabled);
             Assert.Equal("Main_Title_NoDrums", world.Music.audioSource.clip.name);
             // The title line: the one announcement that no game event plays.
             Assert.Equal(Enum.GetNames(typeof(Sound.Announcement)).Except(new[] { "PrepareForWarp", "Perfect", "GameOver",
@@ -133,7 +126,7 @@ namespace Tests
             Assert.False(world.Player.CanFire || world.Player.HighlightCast);
             FireAtNothing();
             Assert.False(model.activeSelf || beam.enabled);
-            // Only the visible page's piece bursts; all pieces hide.
+            // Only the visible page's piece bursts; all hide.
             Assert.Equal(1, SceneManager.GetActiveScene().GetRootGameObjects().Count(g => g.name.EndsWith("(Gib)")));
             var pieces = title.GetComponentsInChildren<Gibber>(true);
             Assert.All(pieces, g => Assert.False(g.gameObject.activeSelf));
@@ -157,15 +150,14 @@ namespace Tests
             {
                 Choose(item);
                 EngineHost.RunFor(1.52f);
-                Assert.True(page.activeSelf);
-                Assert.False(menu.activeSelf);
+                Assert.True(page.activeSelf && !menu.activeSelf);
                 back();
-                Assert.False(page.activeSelf);
-                Assert.True(menu.activeSelf);
+                Assert.True(menu.activeSelf && !page.activeSelf);
             }
             Choose(exit);
-            Assert.False(world.Player.HighlightCast);
-            EngineHost.RunFor(0.8f);
+            EngineHost.RunFor(0.7f);
+            Assert.False(world.Player.HighlightCast || EngineHost.QuitRequested);
+            EngineHost.RunFor(0.1f);
             Assert.True(EngineHost.QuitRequested);
             AssertClean();
         }
@@ -178,8 +170,7 @@ namespace Tests
             EngineHost.RunFor(0.6f);
             FireAtNothing();
             EngineHost.RunFor(2);
-            Assert.True(menu.activeSelf);
-            Assert.True(creditsItem.gameObject.activeSelf);
+            Assert.True(menu.activeSelf && creditsItem.gameObject.activeSelf);
             // Options chosen again mid blow-up are restored.
             Choose(optionsItem);
             EngineHost.RunFor(1.6f);
@@ -187,8 +178,7 @@ namespace Tests
             EngineHost.RunFor(0.52f);
             Choose(optionsItem);
             EngineHost.RunFor(2.52f);
-            Assert.True(options.activeSelf);
-            Assert.True(closeOptions.gameObject.activeSelf);
+            Assert.True(options.activeSelf && closeOptions.gameObject.activeSelf);
             AssertClean();
         }
     }
