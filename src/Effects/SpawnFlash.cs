@@ -24,7 +24,14 @@ namespace Assets.Scripts.Effects
             float halfTime = flashTime / 2;
 
             transform.localScale = Vector3.zero;
+            yield return ScaleRoutine(0f, scale, halfTime);
+            yield return ScaleRoutine(scale, 0f, halfTime);
 
+            ObjectPool.PoolObject(gameObject);
+        }
+
+        private IEnumerator ScaleRoutine(float from, float to, float time)
+        {
             float elapsed = 0f;
             float lerp = 0f;
             while (lerp < 1.0f)
@@ -32,27 +39,12 @@ namespace Assets.Scripts.Effects
                 yield return null;
 
                 elapsed += Time.deltaTime;
-                lerp = elapsed / halfTime;
+                lerp = elapsed / time;
 
-                // Mathf.Lerp clamps, so the last step lands exactly on the full scale.
-                float s = Mathf.Lerp(0f, scale, lerp);
+                // Mathf.Lerp clamps, so the last step lands exactly on the end scale.
+                float s = Mathf.Lerp(from, to, lerp);
                 transform.localScale = new Vector3(s, s, s);
             }
-
-            elapsed = 0f;
-            lerp = 0f;
-            while (lerp < 1.0f)
-            {
-                yield return null;
-
-                elapsed += Time.deltaTime;
-                lerp = elapsed / halfTime;
-
-                float s = Mathf.Lerp(scale, 0f, lerp);
-                transform.localScale = new Vector3(s, s, s);
-            }
-
-            ObjectPool.PoolObject(gameObject);
         }
     }
 }
