@@ -222,8 +222,8 @@ namespace Assets.Scripts
             if (target != null)
             {
                 // Menu items are selected only while the pointer is on, and anything else is
-                // damaged only while firing is allowed.
-                target.OnLaserHit(laserDamage, HighlightCast, CanFire);
+                // damaged only while firing is allowed and the pointer is off.
+                target.OnLaserHit(laserDamage, HighlightCast, CanFire && !HighlightCast);
             }
         }
 

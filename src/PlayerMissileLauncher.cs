@@ -40,19 +40,17 @@ namespace Assets.Scripts
 
         private void OnEnable()
         {
-            GameManager.OnGameStart += Refill;
             GameManager.OnNewLevelListener += OnNewLevel;
         }
 
         private void OnDisable()
         {
-            GameManager.OnGameStart -= Refill;
             GameManager.OnNewLevelListener -= OnNewLevel;
         }
 
         private void Update()
         {
-            if (Input.GetButtonDown("Fire2") && CanFireMissile && Player.Instance.CanFire && missiles > 0)
+            if (Input.GetButtonDown("Fire2") && CanFireMissile && Player.Instance.CanFire && !Player.Instance.HighlightCast && missiles > 0)
             {
                 Transform cameraTransform = Player.Instance.CurrentCameraObj.transform;
                 GameObject missile = ObjectPool.GetObjectForType("PlayerMissile", null,

@@ -8,6 +8,7 @@ using Assets.Scripts.Enemies;
 using Assets.Scripts.Enemies.HeadBoss;
 using Assets.Scripts.Rendering;
 using Assets.Scripts.Scenery;
+using Assets.Scripts.Utility;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -185,6 +186,13 @@ public class BossTests : EngineTest
         Assert.Single(Spawned("LargeExplosion"));
         Assert.Single(scene.GetRootGameObjects(), g => g.name == "Boss1(Clone) (Gib)");
         ClearMissilesAndEndWave();
+
+        // A later wave spawns the pooled boss again, and its cannons take their tint again.
+        Assert.Same(boss, ObjectPool.GetObjectForType("Boss1"));
+        boss.GetComponent<BossSpawn>().Spawn();
+        Until(() => cannons[0].activeSelf, 6f);
+        EngineHost.RunFor(0.2f);
+        Assert.All(cannons, c => Assert.NotEqual(Color.white, c.GetComponentInChildren<LineGroup>().LineColor));
         AssertClean();
     }
 

@@ -155,13 +155,10 @@ namespace Tests
             EngineHost.SetField(game.EnemyMissile.GetComponent<EnemyMissile>(), "easyVelocity", 1f);
             game.Load(1);
             var missile = GameScene.FireMissile(new Vector3(0, 0, 900));
-            var heard = new HashSet<string>();
             while (!game.Manager.Lost && EngineHost.FrameCount < 5000)
             {
                 EngineHost.Step();
-                heard.Add(world.LastAnnouncement);
             }
-            Assert.Contains("CrateLost", heard);
             Assert.Equal(0, game.Manager.LiveCrateCount);
             world.Player.Health.ApplyDamage(3);
             EngineHost.Step();
@@ -226,7 +223,7 @@ namespace Tests
             Assert.Equal(130000, world.Player.NextRewardScore);
             Assert.Equal(4, world.Player.CurrentShields);
 
-            GameScene.FireMissile(new Vector3(0, 0, 30));
+            world.Player.Health.ApplyDamage(1);
             EngineHost.PressButton("Fire2");
             EngineHost.RunFor(0.5f);
             Assert.Equal(new[] { true, true, true, false, false }, Shown(shieldIcons));

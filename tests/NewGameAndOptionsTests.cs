@@ -121,6 +121,7 @@ namespace Tests
                 ("resetScoresOption", resetScores = Item("Reset Scores", options)), ("resetScoresConfirmation", confirm), ("mainMenu", mainMenu));
             Add<ResetScoresConfirmation>(confirm, ("cancelOption", no = Item("No", confirm)), ("applyOption", yes = Item("Yes", confirm)),
                 ("optionsMenu", options), ("resetConfirmationMessage", message = Inactive("Scores Reset")));
+            Add<Gibber>(yes.gameObject); Add<Gibber>(no.gameObject); // burst with the confirmation
             sfx = Volume(VolumeSelector.MixerType.SFX);
             music = Volume(VolumeSelector.MixerType.MUSIC);
             bloom = Row<BloomSelector>("bloomLabel", ("applyOption", apply), ("cancelOption", cancel));
@@ -208,6 +209,10 @@ namespace Tests
                 Assert.Equal((true, false, top, answer == yes),
                     (options.activeSelf, confirm.activeSelf, HighScores.GetHighScores()[0].Score, message.activeSelf));
             }
+            // After a reset the confirmation opens whole again.
+            Choose(resetScores);
+            EngineHost.RunFor(0.6f);
+            Assert.True(yes.gameObject.activeSelf && no.gameObject.activeSelf);
             AssertClean();
         }
     }

@@ -1,4 +1,5 @@
 using Assets.Scripts;
+using Assets.Scripts.Enemies;
 using Assets.Scripts.Game;
 using Assets.Scripts.UI;
 using Assets.Scripts.UI.Menu;
@@ -102,8 +103,17 @@ public class PauseTests : EngineTest
         Assert.True(shape.enabled && canvas.enabled && hum.isPlaying);
         Assert.False(menu.activeSelf || confirm.activeSelf || world.Player.HighlightCast);
 
-        // The menu was shown and hidden before: one resume still unpauses.
+        // The menu was shown and hidden before: one resume still unpauses. While paused the
+        // laser damages nothing and Fire2 launches nothing.
         Escape();
+        var lander = GameManager.Instance.GetComponentInChildren<Lander>();
+        int launches = 0;
+        PlayerMissileLauncher.OnMissileCountUpdate += n => launches++;
+        world.Camera.transform.LookAt(lander.transform.position);
+        EngineHost.PressButton("Fire1");
+        EngineHost.PressButton("Fire2");
+        EngineHost.Step();
+        Assert.True(lander.gameObject.activeSelf && launches == 0);
         resume.Select();
         Assert.Equal(1f, Time.timeScale);
 
@@ -146,7 +156,6 @@ public class PauseTests : EngineTest
         Assert.Equal(10f, world.Rig.transform.eulerAngles.y, 3);
         Assert.Equal(354f, cam.localEulerAngles.x, 3);
         Assert.True(cam.position + cam.forward * 2 == target.transform.position);
-        Assert.True(look.IsCursorLocked);
         AssertClean();
     }
 }

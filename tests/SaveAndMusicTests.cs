@@ -54,33 +54,18 @@ namespace Tests
         }
 
         [Fact]
-        public void PreferencesDefaultsRoundTripsAndSolidModeEvent()
+        public void PreferencesMixerVolumesFullScreenIndexAndSolidModeEvent()
         {
-            object Saved() => (Preferences.GetSfxVolume(), Preferences.GetMusicVolume(), Preferences.GetBloom(), Preferences.GetResolution(),
-                Preferences.GetFullScreen(), Preferences.GetVRPreferred(), Preferences.GetLeftHandPreferred(), Preferences.GetSolidMode(),
-                Progress.GetHighestCompletedWave());
-            Assert.Equal((5, 5, 5, new Resolution(), FullScreenMode.FullScreenWindow, true, false, false, 0), Saved());
-
             var seen = new List<(bool, bool)>();
             Preferences.OnGraphicsModeChange += solid => seen.Add((solid, Preferences.GetSolidMode()));
-            var res = new Resolution { width = 1280, height = 720, refreshRate = 75 };
-            Preferences.SetSfxVolume(2);
-            Preferences.SetMusicVolume(10);
-            Preferences.SetBloom(0);
-            Preferences.SetResolution(res);
-            Preferences.SetFullScreen(FullScreenMode.ExclusiveFullScreen);
-            Preferences.SetVRPreferred(false);
-            Preferences.SetLeftHandPreferred(true);
-            Progress.SetHighestCompletedWave(7);
             Preferences.ToggleSolidMode();
             Assert.Equal(new[] { (true, true) }, seen);
 
-            EngineHost.ReloadPlayerPrefs();
-            Assert.Equal((2, 10, 0, res, FullScreenMode.ExclusiveFullScreen, false, true, true, 7), Saved());
-            Assert.Equal(20 * Mathf.Log10(0.2f), Preferences.GetSfxMixerVolume(), 3);
-            Assert.Equal((0f, -80f), (Preferences.GetMusicMixerVolume(), Preferences.ToMixerVolume(0)));
+            Assert.Equal(20 * Mathf.Log10(0.2f), Preferences.ToMixerVolume(2), 3);
+            Assert.Equal((0f, -80f), (Preferences.ToMixerVolume(10), Preferences.ToMixerVolume(0)));
 
             // The stored int indexes Windowed, FullScreenWindow, ExclusiveFullScreen; others save as Windowed.
+            Preferences.SetFullScreen(FullScreenMode.ExclusiveFullScreen);
             Assert.Equal(2, PlayerPrefs.GetInt("fullScreen"));
             Preferences.SetFullScreen(FullScreenMode.MaximizedWindow);
             Assert.Equal(FullScreenMode.Windowed, Preferences.GetFullScreen());
@@ -103,7 +88,9 @@ namespace Tests
             // Every fourth level is a boss wave.
             Assert.Equal(levels.Select((n, i) => (i + 1) % 4 == 0), levels.Select(n => n.Contains("Boss")));
             string one = levels[0], two = levels[1], three = levels[2];
-            music.tracks.First(t => t.clip.name == two).volume = 0.8f;
+            var second = music.tracks.First(t => t.clip.name == two);
+            second.volume = 0.8f;
+            second.shouldLoop = false;
             music.MasterVolume = 0.5f;
 
             music.PlayTrack(one);
@@ -125,6 +112,18 @@ namespace Tests
             EngineHost.RunFor(0.6f);
             Assert.Equal((three, true, true, 2), (source.clip.name, source.isPlaying, source.loop, anim.GetInteger("pitch")));
 
+            // The same track again (a new wave after a quit) stops a running fade and puts back
+            // its volume and the looping that a queue turned off.
+            music.QueueTrack(one);
+            music.FadeOut(0.25f);
+            EngineHost.RunFor(0.1f);
+            music.PlayTrack(three, true, true, delay: 1.25f);
+            source.time = 59.9f;
+            EngineHost.RunFor(0.6f);
+            Assert.Equal((three, true, 0.5f), (source.clip.name, source.isPlaying, source.volume));
+
+            // Playing a track drops a pending queued one: nothing follows it when it ends.
+            music.QueueTrack(one);
             music.PlayTrack(two, true, true);
             Assert.Equal((three, 0, false), (source.clip.name, anim.GetInteger("pitch"), anim.GetBool("instant")));
             EngineHost.RunFor(0.7f);
@@ -138,6 +137,9 @@ namespace Tests
             Assert.Equal(0.2f, source.volume, 2);
             EngineHost.RunFor(0.52f);
             Assert.Equal(0f, source.volume);
+            source.time = 59.9f;
+            EngineHost.RunFor(0.6f);
+            Assert.Equal((two, false), (source.clip.name, source.isPlaying));
             AssertClean();
         }
 

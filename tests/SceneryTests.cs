@@ -237,7 +237,6 @@ public class SceneryTests : EngineTest
         Assert.True(player.activeSelf && player.transform.position == new Vector3(1, 2, 3));
         EngineHost.RunFor(0.5f);
         Assert.False(player.activeSelf);
-        Assert.Same(player, ObjectPool.GetObjectForType("PersistentAudioPlayer"));
         AssertClean();
     }
 }

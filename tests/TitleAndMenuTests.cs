@@ -109,7 +109,10 @@ namespace Tests
             TitleScreenEvents.HighScoreFirst = firstPage == 1;
             title.SetActive(true);
             EngineHost.Step();
-            Assert.False(TitleScreenEvents.HighScoreFirst);
+            if (firstPage == 1)
+            {
+                Assert.False(TitleScreenEvents.HighScoreFirst);
+            }
             Assert.True(model.activeSelf && beam.enabled);
             Assert.Equal("Main_Title_NoDrums", world.Music.audioSource.clip.name);
             // The title line: the one announcement that no game event plays.

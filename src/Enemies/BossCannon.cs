@@ -145,6 +145,8 @@ namespace Assets.Scripts.Enemies {
 			GetComponent<HealthTracker>().OnOutOfHealth += OnDestroyed;
 			GetComponent<HealthTracker>().OnDamageApplied += OnDamaged;
 
+			// A flash cut short by the last disable must not keep the tint off.
+			damageFlashRoutine = null;
 			randomizeColorRoutine = StartCoroutine(RandomizeColor());
 
 			// Listeners are cleared on every enable, so subscribers must attach after the cannon

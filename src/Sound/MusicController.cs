@@ -39,6 +39,7 @@ namespace Sound {
     const float _halfSlideDuration = 0.4f;
     bool _playMusic;
     IEnumerator trackQueuer;
+    IEnumerator fadeRoutine;
 
     void Awake() {
       // The first instance persists across scene loads; later ones are destroyed.
@@ -65,10 +66,24 @@ namespace Sound {
     public void PlayTrack(string trackName, bool fadeOut = false,
                           bool fadeIn = false, Pitch pitch = Pitch.Full,
                           float delay = 0) {
+      // A pending queued track would otherwise interrupt this one when it ends.
+      if (trackQueuer != null) {
+        StopCoroutine(trackQueuer);
+        trackQueuer = null;
+      }
       var track = TrackByName(trackName);
       // An unknown name yields null, which equals ActiveTrack when nothing is active. Either way a
-      // matching track is not restarted; it is only resumed if stopped.
+      // matching track is not restarted; it is only resumed if stopped, with a running fade
+      // stopped and its volume and looping put back.
       if (track == ActiveTrack) {
+        if (fadeRoutine != null) {
+          StopCoroutine(fadeRoutine);
+          fadeRoutine = null;
+        }
+        if (track != null) {
+          audioSource.volume = track.volume * MasterVolume;
+          audioSource.loop = track.shouldLoop;
+        }
         EnsureTrackIsPlaying(pitch);
         return;
       }
@@ -92,8 +107,8 @@ namespace Sound {
       while (audioSource.isPlaying) {
         yield return wait;
       }
-      PlayTrack(track);
       trackQueuer = null;
+      PlayTrack(track);
     }
 
     string[][] waveTracks = new string[][] {
@@ -173,7 +188,8 @@ namespace Sound {
     }
 
     public void FadeOut(float time) {
-      StartCoroutine(FadeOutCo(time));
+      fadeRoutine = FadeOutCo(time);
+      StartCoroutine(fadeRoutine);
     }
 
     IEnumerator FadeOutCo(float time) {

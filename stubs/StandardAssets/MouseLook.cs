@@ -11,16 +11,11 @@ namespace UnityStandardAssets.Characters.FirstPerson
         public float YSensitivity = 2f;
         public float MinimumX = -90f;
         public float MaximumX = 90f;
-        public bool lockCursor = true;
 
         private Quaternion characterRotation = Quaternion.identity;
         private float cameraPitch;
         private float cameraYaw;
         private float cameraRoll;
-        private bool cursorLocked;
-
-        /// <summary>Whether the cursor is held locked (there is no cursor; the state is kept).</summary>
-        public bool IsCursorLocked { get { return cursorLocked; } }
 
         public void Init(Transform character, Transform camera)
         {
@@ -42,9 +37,9 @@ namespace UnityStandardAssets.Characters.FirstPerson
             camera.localRotation = Quaternion.Euler(cameraPitch, cameraYaw, cameraRoll);
         }
 
+        /// <summary>There is no cursor to lock.</summary>
         public void UpdateCursorLock()
         {
-            cursorLocked = lockCursor;
         }
     }
 }

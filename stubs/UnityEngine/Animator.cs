@@ -7,14 +7,11 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         [NonSerialized] private readonly Dictionary<string, int> ints = new Dictionary<string, int>();
-        [NonSerialized] private readonly Dictionary<string, float> floats = new Dictionary<string, float>();
         /// <summary>Bools and triggers (a set trigger reads true until reset).</summary>
         [NonSerialized] private readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 
         public void SetInteger(string name, int value) { ints[name] = value; }
         public int GetInteger(string name) { int v; return ints.TryGetValue(name, out v) ? v : 0; }
-        public void SetFloat(string name, float value) { floats[name] = value; }
-        public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
         public void SetBool(string name, bool value) { bools[name] = value; }
         public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
         public void SetTrigger(string name) { bools[name] = true; }

@@ -6,8 +6,6 @@ namespace UnityEngine
         /// <summary>Set by the host (EngineHost.ApplicationVersion); "1.0" by default.</summary>
         public static string version { get; internal set; } = "1.0";
 
-        public static bool isPlaying { get { return true; } }
-
         /// <summary>Records the request (EngineHost.QuitRequested); nothing stops.</summary>
         public static void Quit() { EngineHost.QuitRequested = true; }
     }

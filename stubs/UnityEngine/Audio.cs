@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.AudioSource and UnityEngine.AudioClip: playback state and time advance with unscaled frame time; no sound.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -9,9 +8,6 @@ namespace UnityEngine
         private AudioClip() { }
 
         public float length { get; private set; }
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         /// <summary>A clip of lengthSamples / frequency seconds.</summary>
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
@@ -19,9 +15,6 @@ namespace UnityEngine
             return new AudioClip
             {
                 name = name,
-                samples = lengthSamples,
-                channels = channels,
-                frequency = frequency,
                 length = frequency > 0 ? (float)lengthSamples / frequency : 0f,
             };
         }
@@ -38,7 +31,6 @@ namespace UnityEngine
         [NonSerialized] private bool playing;
         [NonSerialized] private bool paused;
         [NonSerialized] private float playTime;
-        [NonSerialized] private readonly List<float> oneShotsLeft = new List<float>();
 
         /// <summary>Seconds into the clip.</summary>
         public float time
@@ -47,10 +39,10 @@ namespace UnityEngine
             set { playTime = value; }
         }
 
-        /// <summary>Playing, not paused, and (unless looping) the clip has not ended; one-shots count too.</summary>
+        /// <summary>Playing, not paused, and (unless looping) the clip has not ended.</summary>
         public bool isPlaying
         {
-            get { return (playing && !paused && clip != null) || (!paused && oneShotsLeft.Count > 0); }
+            get { return playing && !paused && clip != null; }
         }
 
         public void Play()
@@ -70,18 +62,11 @@ namespace UnityEngine
             playing = false;
             paused = false;
             playTime = 0f;
-            oneShotsLeft.Clear();
         }
 
         public void Pause() { paused = true; }
 
         public void UnPause() { paused = false; }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-            if (clip == null || !isActiveAndEnabled) return;
-            oneShotsLeft.Add(clip.length);
-        }
 
         internal override void EngineEnable()
         {
@@ -93,13 +78,7 @@ namespace UnityEngine
         /// <summary>Frame loop: real time passes for the sound (time scale ignored).</summary>
         internal void Advance(float dt)
         {
-            if (paused) return;
-            for (int i = oneShotsLeft.Count - 1; i >= 0; i--)
-            {
-                oneShotsLeft[i] -= dt;
-                if (oneShotsLeft[i] <= 0f) oneShotsLeft.RemoveAt(i);
-            }
-            if (!playing) return;
+            if (paused || !playing) return;
             if (clip == null) { playing = false; return; }
             playTime += dt;
             if (playTime >= clip.length)

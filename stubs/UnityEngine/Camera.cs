@@ -5,10 +5,8 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
-        public float aspect { get; set; } = 16f / 9f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
+        public float fieldOfView { get; } = 60f;
+        public float aspect { get; } = 16f / 9f;
 
         /// <summary>The first enabled camera on an active object tagged "MainCamera", or null.</summary>
         public static Camera main

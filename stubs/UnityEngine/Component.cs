@@ -23,13 +23,6 @@ namespace UnityEngine
         public override string name
         {
             get { return _gameObject.name; }
-            set { _gameObject.name = value; }
-        }
-
-        public string tag
-        {
-            get { return _gameObject.tag; }
-            set { _gameObject.tag = value; }
         }
 
         public bool CompareTag(string tag) { return _gameObject.tag == tag; }

@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         /// <summary>Unscaled seconds per frame step (default 0.02).</summary>
-        public static float FrameTime { get; set; } = 0.02f;
+        public static float FrameTime { get; } = 0.02f;
 
         /// <summary>Every Debug.Log/LogWarning/LogError line ("Log: ...", "Warning: ...", "Error: ...", "Exception: ...").</summary>
         public static readonly List<string> Logs = new List<string>();
@@ -27,7 +27,6 @@ namespace UnityEngine
 
         public static string ApplicationVersion
         {
-            get { return Application.version; }
             set { Application.version = value; }
         }
 
@@ -53,7 +52,6 @@ namespace UnityEngine
             OVRManager.ClearEvents();
             Physics.ResetWorld();
             fixedAccumulator = 0;
-            FrameTime = 0.02f;
             QuitRequested = false;
             HeadsetPresent = false;
             Application.version = "1.0";

@@ -11,8 +11,6 @@ namespace UnityEngine
         internal Scenes.SceneData scene;
         private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, Scenes.TargetScene()) { }
 
         internal GameObject(string name, Scenes.SceneData inScene)

@@ -40,10 +40,7 @@ namespace UnityEngine
         {
             MethodInfo m = Find(mb.GetType(), name, 0);
             if (m == null) return;
-            object result = Invoke(mb, m, null);
-            // An IEnumerator-returning Start runs as a coroutine.
-            if (name == "Start" && result is IEnumerator && mb.IsAlive && mb.gameObject.activeInHierarchy)
-                mb.StartCoroutine((IEnumerator)result);
+            Invoke(mb, m, null);
         }
 
         internal static object Invoke(MonoBehaviour mb, MethodInfo m, object argument)

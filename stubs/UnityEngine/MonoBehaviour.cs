@@ -129,8 +129,6 @@ namespace UnityEngine
             if (co.yieldFrame >= Lifecycle.frame) return false;
             object w = co.waitingFor;
             if (w is WaitForSeconds) return Lifecycle.time + 1e-6 >= co.resumeAt;
-            if (w is Coroutine) return ((Coroutine)w).done;
-            if (w is AsyncOperation) return ((AsyncOperation)w).isDone;
             return true;
         }
 

@@ -37,8 +37,6 @@ namespace UnityEngine
 
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
-
         /// <summary>Destroys the object at the end of the current frame.</summary>
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
 
@@ -63,14 +61,6 @@ namespace UnityEngine
             Scenes.MoveRoot(go, Scenes.DontDestroyScene);
         }
 
-        /// <summary>Clones a GameObject hierarchy (or the object of a component, returning the clone's component).</summary>
-        public static Object Instantiate(Object original) { return Cloner.Instantiate(original, null); }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, null); }
-
-        public static GameObject Instantiate(GameObject original, Transform parent)
-        {
-            return (GameObject)Cloner.Instantiate(original, parent);
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original); }
     }
 }

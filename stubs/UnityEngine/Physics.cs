@@ -14,16 +14,8 @@ namespace UnityEngine
     public struct RaycastHit
     {
         internal Collider m_Collider;
-        internal Vector3 m_Point;
-        internal Vector3 m_Normal;
-        internal float m_Distance;
 
         public Collider collider { get { return m_Collider; } }
-        public Vector3 point { get { return m_Point; } }
-        public Vector3 normal { get { return m_Normal; } }
-        public float distance { get { return m_Distance; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
-        public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
     }
 
     // What a collider's object is told about the other one when they start to touch.
@@ -41,8 +33,6 @@ namespace UnityEngine
         // The object hit: the one carrying the other collider's Rigidbody where there is one, else the collider's own.
         public GameObject gameObject { get { return _rigidbody != null ? _rigidbody.gameObject : _collider.gameObject; } }
         public Collider collider { get { return _collider; } }
-        public Rigidbody rigidbody { get { return _rigidbody; } }
-        public Transform transform { get { return _collider.transform; } }
     }
 
     public static class Physics
@@ -168,12 +158,7 @@ namespace UnityEngine
                 if (tEnter > maxDistance) continue;
                 found = true;
                 best = tEnter;
-                Vector3 n = Vector3.zero;
-                n[axis] = dir[axis] > 0f ? -1f : 1f;
                 hitInfo.m_Collider = c;
-                hitInfo.m_Distance = tEnter;
-                hitInfo.m_Normal = n;
-                hitInfo.m_Point = origin + dir * tEnter - n * radius;
             }
             return found;
         }

@@ -35,7 +35,6 @@ namespace UnityEngine
         public Vector3 eulerAngles
         {
             get { return ToEuler(this); }
-            set { this = Euler(value); }
         }
 
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -85,11 +84,6 @@ namespace UnityEngine
             return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
         }
 
-        public override string ToString()
-        {
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
-        }
-
         internal static float Dot(Quaternion a, Quaternion b)
         {
             return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
@@ -98,14 +92,6 @@ namespace UnityEngine
         public static Quaternion Inverse(Quaternion rotation)
         {
             return new Quaternion(-rotation.x, -rotation.y, -rotation.z, rotation.w);
-        }
-
-        // Angle in degrees between two rotations.
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            if (dot > 1f - kEpsilon) return 0f;
-            return (float)(Math.Acos(dot) * 2.0 * 180.0 / Math.PI);
         }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)

@@ -36,12 +36,6 @@ namespace UnityEngine
             return (int)(minInclusive + (long)(rng.NextDouble() * ((long)maxExclusive - minInclusive)));
         }
 
-        // A float in [0, 1], both ends included.
-        public static float value
-        {
-            get { return (float)Unit(); }
-        }
-
         // A point uniformly inside the unit disc.
         public static Vector2 insideUnitCircle
         {
@@ -50,29 +44,6 @@ namespace UnityEngine
                 double angle = rng.NextDouble() * 2.0 * Math.PI;
                 double r = Math.Sqrt(Unit());
                 return new Vector2((float)(r * Math.Cos(angle)), (float)(r * Math.Sin(angle)));
-            }
-        }
-
-        // A point uniformly inside the unit ball.
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                Vector3 dir = onUnitSphere;
-                double r = Math.Pow(Unit(), 1.0 / 3.0);
-                return dir * (float)r;
-            }
-        }
-
-        // A point uniformly on the unit sphere.
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = 2.0 * rng.NextDouble() - 1.0;
-                double angle = rng.NextDouble() * 2.0 * Math.PI;
-                double s = Math.Sqrt(Math.Max(0.0, 1.0 - z * z));
-                return new Vector3((float)(s * Math.Cos(angle)), (float)(s * Math.Sin(angle)), (float)z);
             }
         }
 

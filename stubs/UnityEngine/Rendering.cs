@@ -38,7 +38,6 @@ namespace UnityEngine
 
         public Material[] sharedMaterials
         {
-            get { return (Material[])_materials.Clone(); }
             set { _materials = value == null ? new Material[0] : (Material[])value.Clone(); }
         }
 
@@ -50,7 +49,6 @@ namespace UnityEngine
                 if (_materials.Length == 0) _materials = new Material[1];
                 return Own(0);
             }
-            set { sharedMaterial = value; }
         }
 
         /// <summary>A new array of this renderer's own material copies (at least one); assigning stores the array's materials.</summary>
@@ -88,7 +86,6 @@ namespace UnityEngine
         public Color endColor { get; set; } = new Color(1f, 1f, 1f, 1f);
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public bool useWorldSpace { get; set; } = true;
 
         /// <summary>Resizing keeps the existing points; new ones are zero.</summary>

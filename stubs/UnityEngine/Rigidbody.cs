@@ -5,10 +5,7 @@ namespace UnityEngine
 {
     public enum ForceMode
     {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
+        Force = 0
     }
 
     public class Rigidbody : Component
@@ -44,16 +41,9 @@ namespace UnityEngine
             set { _angularVelocity = value; }
         }
 
-        public Vector3 position
-        {
-            get { return transform.position; }
-            set { transform.position = value; }
-        }
-
         public Quaternion rotation
         {
             get { return transform.rotation; }
-            set { transform.rotation = value; }
         }
 
         // Moves the body; the transform is there at once (so by the next physics step and FixedUpdate).
@@ -78,9 +68,6 @@ namespace UnityEngine
             switch (mode)
             {
                 case ForceMode.Force: pendingAcceleration += force / SafeMass; break;
-                case ForceMode.Acceleration: pendingAcceleration += force; break;
-                case ForceMode.Impulse: _velocity += force / SafeMass; break;
-                case ForceMode.VelocityChange: _velocity += force; break;
             }
         }
 
@@ -91,9 +78,6 @@ namespace UnityEngine
             switch (mode)
             {
                 case ForceMode.Force: pendingAngularAcceleration += torque / SafeMass; break;
-                case ForceMode.Acceleration: pendingAngularAcceleration += torque; break;
-                case ForceMode.Impulse: _angularVelocity += torque / SafeMass; break;
-                case ForceMode.VelocityChange: _angularVelocity += torque; break;
             }
         }
 

@@ -9,8 +9,6 @@ namespace UnityEngine
         public int width { get; set; }
         public int height { get; set; }
         public int refreshRate { get; set; }
-
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
 
     public static class Screen
@@ -26,9 +24,6 @@ namespace UnityEngine
         public static Resolution currentResolution { get { return current; } }
 
         public static FullScreenMode fullScreenMode { get; private set; }
-
-        public static int width { get { return current.width; } }
-        public static int height { get { return current.height; } }
 
         public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
         {

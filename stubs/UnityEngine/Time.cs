@@ -8,10 +8,7 @@ namespace UnityEngine
         /// <summary>Scaled time of the current frame (inside FixedUpdate: the fixed step).</summary>
         public static float deltaTime { get; internal set; }
 
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        /// <summary>Scaled time since the start (or the last EngineHost.Reset).</summary>
-        public static float time { get { return (float)Lifecycle.time; } }
+        public static float fixedDeltaTime { get; } = 0.02f;
 
         public static float timeScale
         {
@@ -22,7 +19,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             deltaTime = 0f;
-            fixedDeltaTime = 0.02f;
             _timeScale = 1f;
         }
     }

@@ -69,7 +69,11 @@ namespace Assets.Scripts.Save.Encryption
                 aes.Key = DeriveKey(password);
                 aes.GenerateIV();
                 byte[] plain = Encoding.UTF8.GetBytes(value);
-                byte[] cipher = aes.EncryptCbc(plain, aes.IV, PaddingMode.PKCS7);
+                byte[] cipher;
+                using (ICryptoTransform encryptor = aes.CreateEncryptor())
+                {
+                    cipher = encryptor.TransformFinalBlock(plain, 0, plain.Length);
+                }
 
                 byte[] stored = new byte[aes.IV.Length + cipher.Length];
                 Buffer.BlockCopy(aes.IV, 0, stored, 0, aes.IV.Length);
@@ -105,8 +109,12 @@ namespace Assets.Scripts.Save.Encryption
                     byte[] cipher = new byte[stored.Length - ivLength];
                     Buffer.BlockCopy(stored, ivLength, cipher, 0, cipher.Length);
 
-                    byte[] plain = aes.DecryptCbc(cipher, iv, PaddingMode.PKCS7);
-                    return new UTF8Encoding(false, true).GetString(plain);
+                    aes.IV = iv;
+                    using (ICryptoTransform decryptor = aes.CreateDecryptor())
+                    {
+                        byte[] plain = decryptor.TransformFinalBlock(cipher, 0, cipher.Length);
+                        return new UTF8Encoding(false, true).GetString(plain);
+                    }
                 }
             }
             catch (FormatException)
@@ -131,7 +139,10 @@ namespace Assets.Scripts.Save.Encryption
             byte[] key;
             if (!derivedKeys.TryGetValue(password, out key))
             {
-                key = Rfc2898DeriveBytes.Pbkdf2(password, SALT, ITERATIONS, HashAlgorithmName.SHA256, KEY_BYTES);
+                using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(password, SALT, ITERATIONS, HashAlgorithmName.SHA256))
+                {
+                    key = pbkdf2.GetBytes(KEY_BYTES);
+                }
                 derivedKeys[password] = key;
             }
             return key;

@@ -63,7 +63,6 @@ namespace Assets.Scripts.UI.Menu
 			// The confirmation message shows for one second before returning to the options menu.
 			yield return new WaitForSeconds(1);
 			ShowOptionsMenu();
-			gameObject.SetActive(false);
 		}
 	}
 }

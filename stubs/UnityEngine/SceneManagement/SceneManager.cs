@@ -7,9 +7,6 @@ namespace UnityEngine
     /// <summary>A pending scene load or unload; done at the start of the next frame step.</summary>
     public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 
@@ -24,8 +21,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(Scenes.SceneData data) { this.data = data; }
 
         public string name { get { return data == null ? null : data.name; } }
-        public bool isLoaded { get { return data != null && data.isLoaded; } }
-        public bool IsValid() { return data != null; }
 
         /// <summary>The scene's live root objects, in order.</summary>
         public GameObject[] GetRootGameObjects()
@@ -36,19 +31,12 @@ namespace UnityEngine.SceneManagement
                     if (go != null) list.Add(go);
             return list.ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) { return ReferenceEquals(a.data, b.data); }
-        public static bool operator !=(Scene a, Scene b) { return !ReferenceEquals(a.data, b.data); }
-        public override bool Equals(object other) { return other is Scene && this == (Scene)other; }
-        public override int GetHashCode() { return data == null ? 0 : data.GetHashCode(); }
-        public override string ToString() { return name; }
     }
 
     public static class SceneManager
     {
         /// <summary>Raised when a scene has been loaded (created empty); objects made during the call go into it.</summary>
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         /// <summary>Loaded scenes, not counting the DontDestroyOnLoad one.</summary>
         public static int sceneCount { get { return Scenes.loaded.Count; } }
@@ -95,21 +83,9 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        internal static void RaiseUnloaded(Scene scene)
-        {
-            Action<Scene> handler = sceneUnloaded;
-            if (handler == null) return;
-            foreach (Delegate d in handler.GetInvocationList())
-            {
-                try { ((Action<Scene>)d)(scene); }
-                catch (Exception e) { Lifecycle.LogException(e); }
-            }
-        }
-
         internal static void ClearEvents()
         {
             sceneLoaded = null;
-            sceneUnloaded = null;
         }
     }
 }
@@ -198,7 +174,6 @@ namespace UnityEngine
             {
                 if (op.load) CompleteLoad(op);
                 else CompleteUnload(op);
-                op.operation.isDone = true;
             }
         }
 
@@ -236,7 +211,6 @@ namespace UnityEngine
             scene.isLoaded = false;
             loaded.Remove(scene);
             if (active == scene) active = loaded.Count > 0 ? loaded[0] : null;
-            SceneManager.RaiseUnloaded(new Scene(scene));
         }
 
         /// <summary>Drops every scene and object without callbacks and starts over with an empty "Loading" scene.</summary>
