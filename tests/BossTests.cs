@@ -238,6 +238,7 @@ public class BossTests : EngineTest
         var crate = Pulled(mouth);
         EngineHost.RunFor(0.6f);
         var ring = Under(mouth.transform, "SuctionRing(Clone)").Single();
+        Assert.InRange(Vector3.Distance(ring.transform.position, mouth.transform.position), 45, 50);
         Hit(mouth, 3);
         Assert.False(ring.activeSelf);
         EngineHost.Step();

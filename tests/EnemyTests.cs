@@ -112,6 +112,20 @@ namespace Tests
         }
 
         [Fact]
+        public void LanderWhoseCrateIsGoneSeeksAnotherFromWhereItIs()
+        {
+            Load(1);
+            EngineHost.RunFor(5);
+            var lander = Live<Lander>()[0];
+            Assert.Equal("SEEKING", State(lander));
+            Kill(Field<Crate>(lander, "targetedCrate"));
+            Vector3 before = lander.transform.position;
+            EngineHost.Step();
+            Assert.InRange(Vector3.Distance(before, lander.transform.position), 0, 0.5f);
+            AssertClean();
+        }
+
+        [Fact]
         public void WithNoFreeCrateLandersAttackThenSeekAgainAndReusedLandersStartWhole()
         {
             Load(1);

@@ -186,9 +186,13 @@ namespace Tests
             Press(vr, "down"); Press(vr, "up");
 
             Choose(apply);
+            // Shown again before it closes, as the main menu does: cancel keeps what was applied.
+            options.GetComponent<MenuDestroyer>().Cancel();
+            Choose(cancel);
             EngineHost.RunFor(1.6f);
 
             Assert.Equal(((9, 1, 1), false, false, false), (Saved, world.Player.VR, Preferences.GetVRPreferred(), options.activeSelf));
+            Assert.Equal((Preferences.ToMixerVolume(9), Preferences.ToMixerVolume(1), 0.2f), (Mixer("SfxVol"), Mixer("MusicVol"), Bloom));
             Assert.Equal((Hd144, Hd144, FullScreenMode.ExclusiveFullScreen, FullScreenMode.ExclusiveFullScreen),
                 (Screen.currentResolution, Preferences.GetResolution(), Screen.fullScreenMode, Preferences.GetFullScreen()));
             AssertClean();

@@ -137,6 +137,11 @@ public class PauseTests : EngineTest
         Assert.Equal(0f, Time.timeScale);
         EngineHost.RaiseInputFocusAcquired();
         Assert.Equal(1f, Time.timeScale);
+        // A game paused before the loss stays paused when focus returns.
+        Time.timeScale = 0;
+        EngineHost.RaiseInputFocusLost();
+        EngineHost.RaiseInputFocusAcquired();
+        Assert.Equal(0f, Time.timeScale);
         AssertClean();
     }
 

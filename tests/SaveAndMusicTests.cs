@@ -45,6 +45,8 @@ namespace Tests
                 PlayerPrefs.SetInt("hi.v1.score." + i, 500 - i * 10);
             }
 
+            // The game-over check may come first: it still sees the old table.
+            Assert.True(HighScores.IsHighScore(420));
             Assert.Equal(Enumerable.Range(0, 10).Select(i => ("V" + i, 500 - i * 10)), ScoreTable());
 
             PlayerPrefs.SetInt("hi.v1.score.0", 99999);

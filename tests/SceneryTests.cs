@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.Audio;
 using Assets.Scripts.Effect;
@@ -55,6 +56,10 @@ public class SceneryTests : EngineTest
         game.Load();
         Assert.Equal(new Vector3(5, 0, 7), decoAtEnable);
         Assert.Equal(new Vector3(-3, 0, 9), ShieldDeco.Instance.transform.position);
+        // Hidden and shown again, as at a bonus round, it still listens to game starts once.
+        Toggle(ShieldDeco.Instance);
+        var starts = (System.Action)typeof(Assets.Scripts.Game.GameManager).GetField("OnGameStart", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Assert.Single(starts.GetInvocationList(), d => d.Target == ShieldDeco.Instance);
 
         var floor = game.Horizon.GetComponent<LineRenderer>();
         for (int pass = 0; pass < 2; pass++)

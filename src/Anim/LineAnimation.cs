@@ -73,13 +73,15 @@ namespace Assets.Scripts.Anim
 			while(elapsed<time)
 			{
 				// Yields first, so the first change lands a frame later; t is clamped so the last
-				// step hits the target exactly. With time 0 the loop never runs.
+				// step hits the target exactly. With time 0 the loop never runs, and the target is
+				// applied below.
 				yield return null;
 				elapsed+=Time.deltaTime;
 				float t=elapsed/time;
 				t=Mathf.Min(1.0f, t);
 				state.Lerp(t);
 			}
+			state.Lerp(1.0f);
 			transitionRoutine=null;
 		}
 	}

@@ -64,9 +64,9 @@ namespace Assets.Scripts.Effects
 
                 float elapsed = 0f;
                 float time = Random.Range(minWiggleTime, maxWiggleTime);
-                // Vector3.Lerp clamps t, so the point reaches destinationPos exactly and the inner
-                // loop ends.
-                while (!point.Equals(destinationPos))
+                // Vector3.Lerp clamps t, so the point reaches destinationPos, give or take a float
+                // rounding step that the approximate != allows, and the inner loop ends.
+                while (point != destinationPos)
                 {
                     yield return null;
 

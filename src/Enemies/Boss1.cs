@@ -77,9 +77,10 @@ namespace Assets.Scripts.Enemies {
 
         private void FixedUpdate() {
             transform.LookAt(Player.Instance.transform.position);
-            // Because t is clamped to 1, the last Lerp returns exactly destinationPos, which ends
-            // each leg here.
-            if (transform.position != destinationPos) {
+            // Because t is clamped to 1, the last step lands on destinationPos, and the leg ends
+            // here once its travel time has passed; the position can end a float rounding step
+            // off, so it is not compared.
+            if (elapsedTravelTime < travelTime) {
                 elapsedTravelTime += Time.fixedDeltaTime;
                 float t = elapsedTravelTime / travelTime;
                 t = Mathf.Clamp(t, 0.0f, 1.0f);

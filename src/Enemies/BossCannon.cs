@@ -139,9 +139,8 @@ namespace Assets.Scripts.Enemies {
 				StartCoroutine(ScaleInModel());
 			}
 
-			// These handlers are added on every enable; only OnOutOfHealth is removed, in
-			// OnDestroyed, so OnDamaged gains another subscription each time the cannon is
-			// re-enabled.
+			// These handlers are added on every enable; OnOutOfHealth is removed in OnDestroyed
+			// and OnDamaged in OnDisable.
 			GetComponent<HealthTracker>().OnOutOfHealth += OnDestroyed;
 			GetComponent<HealthTracker>().OnDamageApplied += OnDamaged;
 
@@ -181,6 +180,7 @@ namespace Assets.Scripts.Enemies {
 		/// </summary>
 		private void OnDisable() {
 			OnCannonDestroyed = null;
+			GetComponent<HealthTracker>().OnDamageApplied -= OnDamaged;
 		}
 
 		/// <summary>
@@ -273,9 +273,9 @@ namespace Assets.Scripts.Enemies {
 			modelLines.LineColor = color;
 			float elapsed = 0;
 
-			// Color.Lerp clamps its factor, so the colour reaches initialColor exactly after
-			// FLASH_TIME and the loop ends.
-			while (!color.Equals(initialColor)) {
+			// Color.Lerp clamps its factor, so the colour reaches initialColor, give or take a float
+			// rounding step that the approximate != allows, after FLASH_TIME and the loop ends.
+			while (color != initialColor) {
 				yield return null;
 				elapsed += Time.deltaTime;
 				float lerpVal = elapsed / FLASH_TIME;

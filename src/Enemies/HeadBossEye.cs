@@ -277,9 +277,10 @@ namespace Assets.Scripts.Enemies {
 			Color initialColor = color;
 			float elapsed = 0;
 
-			// Ends once Color.Lerp, which clamps, reaches the destination exactly. A zero time
-			// makes the factor infinite on the first frame, which clamps to 1.
-			while (!color.Equals(destinationColor)) {
+			// Ends once Color.Lerp, which clamps, reaches the destination, give or take a float
+			// rounding step that the approximate != allows. A zero time makes the factor infinite
+			// on the first frame, which clamps to 1.
+			while (color != destinationColor) {
 				yield return null;
 				elapsed += Time.deltaTime;
 				float lerpVal = elapsed / time;

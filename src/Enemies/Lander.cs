@@ -139,11 +139,11 @@ namespace Assets.Scripts.Enemies
         {
             if (state == State.SEEKING)
             {
-                // If the targeted crate was deactivated, choose another crate. That may switch to
-                // ATTACKING when none is left.
+                // If the targeted crate was deactivated, seek another crate from here. That may
+                // switch to ATTACKING when none is left.
                 if (targetedCrate != null && targetedCrate.gameObject.activeSelf == false)
                 {
-                    SelectCrateToTarget();
+                    StartSeeking();
                 }
                 else
                 {

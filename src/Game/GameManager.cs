@@ -203,6 +203,7 @@ namespace Assets.Scripts.Game
                 {
                     ObjectPool.PoolObject(crate);
                 }
+                liveCrates.Clear();
                 for (int cratesToShow = 0; cratesToShow < MAX_CRATES; cratesToShow++)
                 {
                     SpawnCrate();

@@ -39,17 +39,23 @@ namespace Assets.Scripts.Save
 			}
 		}
 
+		/// <summary>
+		/// These read the table first, so old scores migrate before V2 fills in defaults.
+		/// </summary>
 		public static bool IsHighScore(int score)
 		{
+			GetHighScores();
             return HighScoresV2.IsHighScore(score);
 		}
 
 		public static bool IsTopScore(int score) {
+			GetHighScores();
 			return HighScoresV2.IsTopScore(score);
 		}
 
 		public static void InsertHighScore(string initials, int score)
 		{
+			GetHighScores();
 			HighScoresV2.InsertHighScore(initials, score);
 		}
 

@@ -12,11 +12,15 @@ namespace Assets.Scripts.Scenery
 		}
 
 		/// <summary>
-		/// Recenters now and on each game start; the handler is never removed.
+		/// Recenters now and on each game start while enabled.
 		/// </summary>
 		public void OnEnable() {
 			Recenter();
 			GameManager.OnGameStart += Recenter;
+		}
+
+		private void OnDisable() {
+			GameManager.OnGameStart -= Recenter;
 		}
 
 		private void Recenter() {

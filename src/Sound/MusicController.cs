@@ -40,6 +40,7 @@ namespace Sound {
     bool _playMusic;
     IEnumerator trackQueuer;
     IEnumerator fadeRoutine;
+    IEnumerator playRoutine;
 
     void Awake() {
       // The first instance persists across scene loads; later ones are destroyed.
@@ -87,7 +88,12 @@ namespace Sound {
         EnsureTrackIsPlaying(pitch);
         return;
       }
-      StartCoroutine(CoPlayTrack(track, fadeOut, fadeIn, pitch, delay));
+      // An earlier call still waiting out its delay or fade-out gives way to this one.
+      if (playRoutine != null) {
+        StopCoroutine(playRoutine);
+      }
+      playRoutine = CoPlayTrack(track, fadeOut, fadeIn, pitch, delay);
+      StartCoroutine(playRoutine);
     }
 
     public void QueueTrack(string track) {
@@ -152,8 +158,8 @@ namespace Sound {
 
     IEnumerator CoPlayTrack(TrackData track, bool fadeOut, bool fadeIn,
                             Pitch targetPitch, float startDelay) {
-      // Set before the delay, so a later PlayTrack during the wait replaces it. SwapInQueuedTrack
-      // takes whatever is queued when the wait ends.
+      // Set before the delay. A later PlayTrack during the wait stops this routine and queues its
+      // own track.
       QueuedTrack = track;
 
       if (startDelay > 0) {

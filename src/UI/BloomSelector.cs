@@ -75,8 +75,10 @@ namespace Assets.Scripts.UI
 
         private void OnApply(GameObject obj)
         {
-            // Only apply persists; the live setting was already set while stepping.
+            // Only apply persists; the live setting was already set while stepping. A later
+            // cancel keeps the applied value.
             Preferences.SetBloom(currentBloom);
+            originalBloom = currentBloom;
 
         }
 

@@ -55,7 +55,7 @@ namespace Assets.Scripts.UI
 
         public void OnDisable()
         {
-
+            Player.OnFire -= OnFire;
         }
 
         IEnumerator CycleDisplays()

@@ -27,6 +27,11 @@ namespace Assets.Scripts.UI
             Utility.VRToggle.OnVRToggle += OnManualToggle;
         }
 
+        private void OnDestroy()
+        {
+            Utility.VRToggle.OnVRToggle -= OnManualToggle;
+        }
+
         public void OnEnable() {
 
             // Hides itself when no headset is present; the rest of this method still runs.

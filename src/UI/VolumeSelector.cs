@@ -94,7 +94,8 @@ namespace Assets.Scripts.UI
                 Preferences.SetSfxVolume(currentVolume);
             else
                 Preferences.SetMusicVolume(currentVolume);
-
+            // A later cancel keeps the applied value.
+            originalVolume = currentVolume;
         }
 
         private void OnCancel(GameObject obj)

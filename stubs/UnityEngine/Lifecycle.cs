@@ -213,6 +213,8 @@ namespace UnityEngine
             {
                 if (go.activeInHierarchy) Deactivate(go, true);
                 if (go.destroyed) return;
+                foreach (GameObject g in go.Hierarchy())
+                    foreach (Component k in g.components.ToArray()) SendOnDestroy(k);
                 Transform parent = go.transform.parentTransform;
                 if (parent != null) parent.children.Remove(go.transform);
                 else if (go.scene != null) go.scene.roots.Remove(go);
@@ -231,11 +233,19 @@ namespace UnityEngine
                 Behaviour b = c as Behaviour;
                 if (b != null) DisableBehaviour(b);
                 if (c is MonoBehaviour) Coroutines.StopAll((MonoBehaviour)c);
+                SendOnDestroy(c);
                 c.gameObject.components.Remove(c);
                 c.destroyed = true;
                 return;
             }
             obj.destroyed = true;
+        }
+
+        /// <summary>OnDestroy, for behaviours that were ever active (awoken).</summary>
+        private static void SendOnDestroy(Component c)
+        {
+            MonoBehaviour mb = c as MonoBehaviour;
+            if (mb != null && mb.awoken) Messages.Send(mb, "OnDestroy");
         }
 
         private static void MarkDestroyed(GameObject go)

@@ -79,9 +79,9 @@ namespace Assets.Scripts.Enemies.HeadBoss
     {
       transform.LookAt(Player.Instance.transform.position);
       elapsedTime += Time.fixedDeltaTime;
-      // Exact equality holds once the eased lerp reaches time 1, which yields destinationPos
-      // itself.
-      if (transform.position != destinationPos)
+      // Travels until the travel time has passed, when the eased lerp reaches time 1 and lands
+      // on destinationPos; the position can end a float rounding step off, so it is not compared.
+      if (elapsedTravelTime < travelTime)
       {
         elapsedTravelTime += Time.fixedDeltaTime;
         float time = elapsedTravelTime / travelTime;

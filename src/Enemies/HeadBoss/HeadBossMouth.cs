@@ -125,9 +125,8 @@ namespace Assets.Scripts.Enemies.HeadBoss
         {
             var wait = new WaitForSeconds(0.5f);
             // Taken once when the coroutine starts, so later rotation of suctionTarget does not
-            // move the spawn point. This is a world position 50 units along the target's forward
-            // axis, not an offset from the target.
-            Vector3 spawnPoint = suctionTarget.transform.forward * 50f;
+            // move the spawn point: 50 units in front of the target, along its forward axis.
+            Vector3 spawnPoint = suctionTarget.position + suctionTarget.transform.forward * 50f;
 
             while (true)
             {
@@ -281,12 +280,13 @@ namespace Assets.Scripts.Enemies.HeadBoss
 
             float elapsed = 0f;
 
-            while (!flashColor1.Equals(destinationCol1) || !flashColor2.Equals(destinationCol2))
+            while (flashColor1 != destinationCol1 || flashColor2 != destinationCol2)
             {
                 yield return null;
 
                 elapsed += Time.deltaTime;
-                // Clamped to 1 so both lerps land exactly on their targets and the loop can end.
+                // Clamped to 1 so both lerps land on their targets, give or take a float rounding
+                // step that the approximate != allows, and the loop can end.
                 float lerp = Mathf.Min(elapsed / time, 1f);
 
                 flashColor1 = Color.Lerp(flashCol, destinationCol1, lerp);

@@ -68,8 +68,9 @@ namespace Assets.Scripts.Enemies.HeadBoss
             //Eyes to look at target
             transform.LookAt(Player.Instance.transform.position);
 
-            //Travel to destination
-            if (transform.position != destinationPos)
+            //Travel to destination, until the travel time has passed: the position can end a float
+            //rounding step off destinationPos, so it is not compared
+            if (elapsedTravelTime < travelTime)
             {
                 elapsedTravelTime += Time.fixedDeltaTime;
                 float lerp = elapsedTravelTime / travelTime;
