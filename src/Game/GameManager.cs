@@ -236,7 +236,7 @@ namespace Assets.Scripts.Game
                 landersPerWave = Mathf.Min(5, 3 + (Level - 1)); // 3, 4, 5, 5, 5...
 
                 SetMaxAbductorsForLevel();
-                StartUpductorSpawnCountdownIfNecessary();
+                StartAbductorSpawnCountdownIfNecessary();
             }
         }
 
@@ -343,9 +343,9 @@ namespace Assets.Scripts.Game
         {
             // Works on a copy because ApplyDamage may remove enemies from liveEnemies while the
             // loop is running.
-            GameObject[] killLast = new GameObject[liveEnemies.Count];
-            liveEnemies.CopyTo(killLast);
-            foreach (GameObject enemy in killLast)
+            GameObject[] killList = new GameObject[liveEnemies.Count];
+            liveEnemies.CopyTo(killList);
+            foreach (GameObject enemy in killList)
             {
                 enemy.GetComponent<HealthTracker>().ApplyDamage(10);
                 landersLeftToSpawn = 0;
@@ -406,7 +406,7 @@ namespace Assets.Scripts.Game
         /// Sets a random delay before the next abductor, shorter on higher levels. It does nothing
         /// once the level's cap is reached.
         /// </summary>
-        void StartUpductorSpawnCountdownIfNecessary()
+        void StartAbductorSpawnCountdownIfNecessary()
         {
             if (spawnedAbductors < maxSpawnedAbductors)
             {
@@ -445,7 +445,7 @@ namespace Assets.Scripts.Game
         public void OnAbductorDeath()
         {
             liveAbductor = false;
-            StartUpductorSpawnCountdownIfNecessary();
+            StartAbductorSpawnCountdownIfNecessary();
         }
 
         void SpawnCrate()
