@@ -251,8 +251,8 @@ namespace Assets.Scripts.Enemies {
 			SetMaterialColor(DAMAGED_COLOR);
 			// Ratio of current to starting health; at 25 of 100 HP this is 0.25, giving base
 			// colour (0.75, 0, 0.25). Zero starting hit points divides by zero.
-			float temp = (float)healthTracker.hitPoints / healthTracker.startingHitPoints;
-			baseColor = new Color(1 - temp, 0, temp);
+			float normalizedHealth = (float)healthTracker.hitPoints / healthTracker.startingHitPoints;
+			baseColor = new Color(1 - normalizedHealth, 0, normalizedHealth);
 			colourChangeRoutine = FadeToColor(baseColor, .1f);
 			StartCoroutine(colourChangeRoutine);
 		}

@@ -19,14 +19,14 @@ namespace Assets.Scripts.UI
         {
             // Unlocks this entry only once the saved highest completed wave reaches the threshold;
             // with the threshold at 0 or below it is always selectable.
-            var enabled = Progress.GetHighestCompletedWave() >= minimumCompletedWave;
+            var unlocked = Progress.GetHighestCompletedWave() >= minimumCompletedWave;
             // Disabling the collider and highlighter keeps a locked entry from being targeted or
             // selected.
-            GetComponent<Collider>().enabled = enabled;
-            GetComponent<Highlighter>().enabled = enabled;
-            waveText.SetActive(enabled);
-            bonusText.SetActive(enabled);
-            lockedText.SetActive(!enabled);
+            GetComponent<Collider>().enabled = unlocked;
+            GetComponent<Highlighter>().enabled = unlocked;
+            waveText.SetActive(unlocked);
+            bonusText.SetActive(unlocked);
+            lockedText.SetActive(!unlocked);
         }
     }
 }
