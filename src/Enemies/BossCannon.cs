@@ -135,7 +135,7 @@ namespace Assets.Scripts.Enemies {
 			if (model != null) {
 				model.SetActive(true);
 				modelLines = model.GetComponent<LineGroup>();
-				initialColor = modelLines.GetComponent<LineGroup>().initialColor;
+				initialColor = modelLines.initialColor;
 				StartCoroutine(ScaleInModel());
 			}
 

@@ -75,7 +75,7 @@ namespace Assets.Scripts.Enemies
             var height = Random.Range(_minOrbitHeight, _maxOrbitHeight);
             CenterOfOrbit = RandomWithMagnitudeOnXZ(height, _distanceFromPlayerXZ);
             // set orbit relative to camera, assuming player's on cart
-            CenterOfOrbit += new Vector3(Camera.main.transform.position.x, Camera.main.transform.position.y, Camera.main.transform.position.z);
+            CenterOfOrbit += Camera.main.transform.position;
         }
 
         private void SetInitialPosition()

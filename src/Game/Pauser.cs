@@ -39,7 +39,6 @@ namespace Assets.Scripts.Game
         {
             if (!levelInterstitial.activeSelf && !gameOverSign.gameObject.activeSelf)
             {
-                Transform cameraTransform = Player.Instance.CurrentCameraObj.transform;
                 // Any time scale above zero counts as running, so toggling from that state pauses,
                 // and toggling from a paused state sets the scale back to exactly 1.
                 if (Time.timeScale > 0.0f)

@@ -92,8 +92,7 @@ namespace Assets.Scripts.UI
                 yPos -= 10;
             }
 
-            var comp = nextBonusText.GetComponent<DynamicText>();
-            comp.SetText("AT " + Player.Instance.NextRewardScore + " POINTS");
+            nextBonusText.GetComponent<DynamicText>().SetText("AT " + Player.Instance.NextRewardScore + " POINTS");
             nextBonusParent.transform.localPosition = new Vector3(nextBonusParent.transform.localPosition.x, yPos, nextBonusParent.transform.localPosition.z);
             nextBonusParent.SetActive(true);
 

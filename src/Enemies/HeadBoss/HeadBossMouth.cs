@@ -253,7 +253,7 @@ namespace Assets.Scripts.Enemies.HeadBoss
                         
             // Health fraction that tints the settle colour from blue (full) to red (empty). For
             // example, 3 of 4 hit points gives (0.25, 0, 0.75).
-            float normalizedHealth = (float)healthTracker.hitPoints / (float)healthTracker.startingHitPoints;
+            float normalizedHealth = (float)healthTracker.hitPoints / healthTracker.startingHitPoints;
             Color destinationColor = new Color(1.0f - normalizedHealth, 0.0f, normalizedHealth);
             colourChangeRoutine = Flash(DAMAGED_COLOR, Color.black, destinationColor, FLASH_TIME);
             StartCoroutine(colourChangeRoutine);
