@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests;
 
-/// <summary>J15 cannon boss and J16 head boss.</summary>
+/// <summary>Cannon boss and head boss.</summary>
 public class BossTests : EngineTest
 {
     readonly World world;

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J12 lander, J13 fighter and enemy missiles, J14 abductor, on waves of the Game scene.</summary>
+    /// <summary>Lander, fighter and enemy missiles, abductor, on waves of the Game scene.</summary>
     public class EnemyTests : EngineTest
     {
         readonly World world;

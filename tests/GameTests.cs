@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J10 play a wave, J11 lose, J18 score and shields HUD, in the Master and Game scenes.</summary>
+    /// <summary>Play a wave, lose, score and shields HUD, in the Master and Game scenes.</summary>
     public class GameTests : EngineTest
     {
         readonly World world;

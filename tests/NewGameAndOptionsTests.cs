@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J4 new game, J5 options, J6 reset scores; items chosen with the laser.</summary>
+    /// <summary>New game, options, reset scores; items chosen with the laser.</summary>
     public class NewGameAndOptionsTests : EngineTest
     {
         static readonly Resolution Hd60 = new Resolution { width = 1920, height = 1080, refreshRate = 60 },

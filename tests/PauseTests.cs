@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests;
 
-/// <summary>J20 pause (Pauser, PauseMenu, QuitConfirmMenu, PauseOnInputLoss) and J21 mouse look.</summary>
+/// <summary>Pause (Pauser, PauseMenu, QuitConfirmMenu, PauseOnInputLoss) and mouse look.</summary>
 public class PauseTests : EngineTest
 {
     readonly World world;

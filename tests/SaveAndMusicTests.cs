@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J7 high-score table, J8 settings and progress, J9 music.</summary>
+    /// <summary>High-score table, settings and progress, music.</summary>
     public class SaveAndMusicTests : EngineTest
     {
         static (string Initials, int Score)[] ScoreTable() => HighScores.GetHighScores().Select(h => (h.Initials, h.Score)).ToArray();

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Tests;
 
-/// <summary>J22 scenery, line effects and audio helpers.</summary>
+/// <summary>Scenery, line effects and audio helpers.</summary>
 public class SceneryTests : EngineTest
 {
     readonly World world;

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J1: Loading scene, then Master (AppInitializer), then Title Screen.</summary>
+    /// <summary>Loading scene, then Master (AppInitializer), then Title Screen.</summary>
     public class StartTests : EngineTest
     {
         static readonly Resolution Hd60 = new Resolution { width = 1920, height = 1080, refreshRate = 60 };

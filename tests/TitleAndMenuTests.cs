@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>J2 title screen and J3 main menu pages, as the Title Screen scene holds them.</summary>
+    /// <summary>Title screen and main menu pages, as the Title Screen scene holds them.</summary>
     public class TitleAndMenuTests : EngineTest
     {
         readonly World world;
@@ -148,7 +148,7 @@ namespace Tests
             foreach (var (item, page, back) in new (Selectable, GameObject, Action)[] {
                 (howToItem, howTo, () => EngineHost.RunFor(4.9f)), (creditsItem, credits, FireAtNothing),
                 (optionsItem, options, () => { Choose(closeOptions); EngineHost.RunFor(1.6f); }),
-                // Level selection leaves for the game (J4); here the menu comes back by hand.
+                // Level selection leaves for the game; here the menu comes back by hand.
                 (newGame, levels, () => { levels.SetActive(false); menu.SetActive(true); }) })
             {
                 Choose(item);
